@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+
+namespace Assets.SimpleAndroidNotifications
+{
+    public class NotificationParams
+    {
+        public int Id;
+        /// <summary>
+        /// Sound, vibration and light are on unless cleared; Delay defaults to TimeSpan.Zero.
+        /// </summary>
+        public bool Sound = true;
+        public bool Vibrate = true;
+        public bool Light = true;
+        public TimeSpan Delay;
+        public string Title;
+        public string Message;
+        public string Ticker;
+        public NotificationIcon SmallIcon;
+        public Color SmallIconColor;
+        public string LargeIcon;
+    }
+}
