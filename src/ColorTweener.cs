@@ -18,6 +18,9 @@ public class ColorTweener : MonoBehaviour {
 	}
 
 	public void StartColorTween(){
+		// One cycle per tweener: a running ColorPicker is stopped before the next one starts.
+		StopCoroutine("ColorPicker");
+		StartCoroutine("ColorPicker");
 	}
 
 	/// <summary>

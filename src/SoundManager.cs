@@ -179,6 +179,7 @@ public class SoundManager : MonoBehaviour {
 	public void OnLose(){
 		if(onLose != null){
 			sfxSource.clip = onLose;
+			PlaySFX();
 		}
 	}
 
