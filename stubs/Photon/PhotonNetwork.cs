@@ -34,6 +34,11 @@ public static class PhotonNetwork
 	static RoomInfo[] roomList = new RoomInfo[0];
 	static PhotonMono mono;
 	static readonly ConcurrentQueue<KeyValuePair<Link, JsonObject>> incoming = new ConcurrentQueue<KeyValuePair<Link, JsonObject>>();
+	static readonly AutoResetEvent arrived = new AutoResetEvent(false);
+	// A request the relay answers (connect; random, create, join) is awaited by the next frame.
+	static bool awaitingLobby, awaitingRoom, replied;
+	static DateTime awaitUntil;
+	const double ReplyTimeoutSeconds = 5;
 	static readonly PhotonPlayer localPlayer = new PhotonPlayer(true, -1, "");
 
 	public static PhotonPlayer player { get { return localPlayer; } }
@@ -66,6 +71,8 @@ public static class PhotonNetwork
 		ReadAddress(out host, out port);
 		var l = new Link();
 		link = l;
+		awaitingLobby = true;
+		awaitUntil = DateTime.UtcNow.AddSeconds(ReplyTimeoutSeconds);
 		var reader = new Thread(() => ReadLoop(l, host, port, gameVersion ?? ""));
 		reader.IsBackground = true;
 		reader.Name = "Photon reader";
@@ -104,7 +111,7 @@ public static class PhotonNetwork
 		{
 			return false;
 		}
-		return Send(new JsonObject
+		return Request(new JsonObject
 		{
 			["op"] = "random",
 			["max"] = (int)expectedMaxPlayers,
@@ -129,7 +136,7 @@ public static class PhotonNetwork
 				lobbyKeys.Add(key);
 			}
 		}
-		return Send(new JsonObject
+		return Request(new JsonObject
 		{
 			["op"] = "create",
 			["name"] = string.IsNullOrEmpty(roomName) ? null : roomName,
@@ -147,7 +154,7 @@ public static class PhotonNetwork
 		{
 			return false;
 		}
-		return Send(new JsonObject { ["op"] = "join", ["name"] = roomName ?? "", ["nick"] = localPlayer.NickName });
+		return Request(new JsonObject { ["op"] = "join", ["name"] = roomName ?? "", ["nick"] = localPlayer.NickName });
 	}
 
 	// ---- used by PhotonPlayer, Room and PhotonView ----
@@ -226,23 +233,39 @@ public static class PhotonNetwork
 
 	// ---- the main-thread side: PhotonMono.Update ----
 
+	/// <summary>
+	/// Handles what has arrived. While a request is unanswered and no answer came this frame, it waits
+	/// for one (up to 5 s of wall time after the request), so each step of connecting and matchmaking
+	/// takes one frame even when simulated time runs ahead of the wall clock.
+	/// </summary>
 	internal static void DispatchIncoming()
 	{
-		KeyValuePair<Link, JsonObject> item;
-		while (incoming.TryDequeue(out item))
+		replied = false;
+		while (true)
 		{
-			if (item.Key != link)
+			KeyValuePair<Link, JsonObject> item;
+			if (incoming.TryDequeue(out item))
 			{
-				continue; // from a link that was closed since
+				if (item.Key != link)
+				{
+					continue; // from a link that was closed since
+				}
+				try
+				{
+					Handle(item.Value);
+				}
+				catch (Exception e)
+				{
+					Debug.LogError("PhotonNetwork: " + e);
+				}
+				continue;
 			}
-			try
+			TimeSpan left = awaitUntil - DateTime.UtcNow;
+			if (replied || !(awaitingLobby || awaitingRoom) || link == null || left <= TimeSpan.Zero)
 			{
-				Handle(item.Value);
+				return;
 			}
-			catch (Exception e)
-			{
-				Debug.LogError("PhotonNetwork: " + e);
-			}
+			arrived.WaitOne(left);
 		}
 	}
 
@@ -252,6 +275,8 @@ public static class PhotonNetwork
 		{
 			case "lobby":
 				roomList = DecodeRoomList(msg["rooms"] as JsonArray);
+				replied |= awaitingLobby;
+				awaitingLobby = false;
 				if (!inLobby && currentRoom == null)
 				{
 					inLobby = true;
@@ -260,10 +285,12 @@ public static class PhotonNetwork
 				break;
 			case "connectFailed":
 				ResetState();
+				replied = true;
 				SendCallback("OnFailedToConnectToPhoton", DisconnectCause.ExceptionOnConnect);
 				break;
 			case "lost":
 				ResetState();
+				replied = true;
 				SendCallback("OnConnectionFail", DisconnectCause.DisconnectByServer);
 				break;
 			case "joined":
@@ -286,16 +313,20 @@ public static class PhotonNetwork
 				joined.masterActor = (int)msg["master"];
 				currentRoom = joined;
 				inLobby = false;
+				RoomAnswered();
 				SendCallback("OnJoinedRoom");
 				break;
 			}
 			case "randomFailed":
+				RoomAnswered();
 				SendCallback("OnPhotonRandomJoinFailed", (object)new object[] { (short)32760, (string)msg["msg"] });
 				break;
 			case "createFailed":
+				RoomAnswered();
 				SendCallback("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, (string)msg["msg"] });
 				break;
 			case "joinFailed":
+				RoomAnswered();
 				SendCallback("OnPhotonJoinRoomFailed", (object)new object[] { (short)32758, (string)msg["msg"] });
 				break;
 			case "playerJoined":
@@ -374,8 +405,16 @@ public static class PhotonNetwork
 		return null;
 	}
 
+	static void RoomAnswered()
+	{
+		replied |= awaitingRoom;
+		awaitingRoom = false;
+	}
+
 	static void ResetState()
 	{
+		awaitingLobby = false;
+		awaitingRoom = false;
 		link = null;
 		inLobby = false;
 		currentRoom = null;
@@ -512,6 +551,18 @@ public static class PhotonNetwork
 
 	// ---- the link ----
 
+	/// <summary>Sends a request whose answer (joined or failed) the next frame waits for.</summary>
+	static bool Request(JsonObject message)
+	{
+		if (!Send(message))
+		{
+			return false;
+		}
+		awaitingRoom = true;
+		awaitUntil = DateTime.UtcNow.AddSeconds(ReplyTimeoutSeconds);
+		return true;
+	}
+
 	static bool Send(JsonObject message)
 	{
 		Link l = link;
@@ -567,6 +618,7 @@ public static class PhotonNetwork
 			if (!l.closed)
 			{
 				incoming.Enqueue(new KeyValuePair<Link, JsonObject>(l, new JsonObject { ["ev"] = "connectFailed", ["msg"] = e.Message }));
+				arrived.Set();
 			}
 			return;
 		}
@@ -578,6 +630,7 @@ public static class PhotonNetwork
 				if (line.Length > 0 && JsonNode.Parse(line) is JsonObject msg)
 				{
 					incoming.Enqueue(new KeyValuePair<Link, JsonObject>(l, msg));
+					arrived.Set();
 				}
 			}
 		}
@@ -588,6 +641,7 @@ public static class PhotonNetwork
 		if (!l.closed)
 		{
 			incoming.Enqueue(new KeyValuePair<Link, JsonObject>(l, new JsonObject { ["ev"] = "lost" }));
+			arrived.Set();
 		}
 	}
 

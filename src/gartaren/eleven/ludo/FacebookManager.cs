@@ -57,6 +57,8 @@ namespace gartaren.eleven.ludo{
 			}
 			else{
 				_gameManager.FacebookSuccessfulCallback(id, "" + name);
+				// Guests are registered in GuestSuccessfulCallback; a Facebook player once the sign-in has answered.
+				_gameManager.OnSuccessfulLogin();
 			}
 		}
 	}
