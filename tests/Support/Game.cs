@@ -32,6 +32,7 @@ namespace Ludo.Tests
             Environment.SetEnvironmentVariable("LUDO_OFFLINE", null);
             Environment.SetEnvironmentVariable("LUDO_FB_ACCOUNT", null);
             Environment.SetEnvironmentVariable("LUDO_REALTIME", null);
+            gartaren.eleven.ludo.GameRules.diceValue = 0;
             Restart();
         }
 

@@ -180,8 +180,12 @@ namespace gartaren.eleven.ludo
                         _board.DisableRollButtonChanges();
                         _board.DimDice();
                         _screenManager.TurnOffIndicators();
-                        // Peers get the current dice value. If it is a 6, their PostMove may give
-                        // this team another turn, as the local PostMove does.
+                        // A 6 left from the last roll is turned into 7, as every pass does, so
+                        // neither PostMove here nor the peers' gives this team another turn.
+                        if (GameRules.diceValue == 6)
+                        {
+                            GameRules.diceValue = 7;
+                        }
                         _photon.photonView.RPC("OnPostMove", PhotonTargets.Others, OnlineTag, CurrentTurn, GameRules.diceValue);
                         PostMove();
                     }
@@ -1845,6 +1849,8 @@ namespace gartaren.eleven.ludo
 
             _board.ResetGame();
             winnerCount = 0;
+            gameFinished = 0;
+            firstWinner = secondtWinner = thirdWinner = GameRules.Team.None;
             blueHouses = 0; redHouses = 0; greenHouses = 0; yellowHouses = 0;
             sixCounter = 0;
             isOther6 = false;
@@ -1970,6 +1976,7 @@ namespace gartaren.eleven.ludo
             for (int i = 0; i < 4; i++)
             {
                 _board.rollSprite[i].sprite2D = _board.diceFaces[0];
+                _board.teamScores[i].text = "0";
             }
             _board.EnableRollButtonChanges();
             _screenManager.resettingBoardScreen.SetActive(false);

@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using System.Linq;
+using LudoStart;
+using UnityEngine;
+using Xunit;
+
+namespace Ludo.Tests
+{
+    // J1: the demo board scene, built as `-- demo` builds it.
+    public class DemoBoardTests
+    {
+        // AnimationTween lays out 25 tiles five a line; its piece lands on each tile in turn and starts round
+        // again (passing over the middle tile on the way back to the first).
+        [Fact]
+        public void PieceHopsAcrossTheTwentyFiveTilesForever()
+        {
+            PlayerLoop.Clear();
+            DemoScene.Build();
+            AnimationTween demo = Object.FindObjectOfType<AnimationTween>();
+            var visited = new List<int>();
+            PlayerLoop.RunUntil(() =>
+            {
+                for (int i = 0; demo.pieceTrans != null && i < 25; i++)
+                    if (Vector3.Distance(demo.pieceTrans.position, demo.tileManagers[i].transform.position) < 0.01f && (visited.Count == 0 || visited[^1] != i))
+                        visited.Add(i);
+                return false;
+            }, 7.5f);
+            for (int i = 0; i < 25; i++)
+                Assert.Equal(new Vector3(40f * (i % 5), -40f * (i / 5), 0f), demo.tileManagers[i].transform.localPosition);
+            Assert.Equal(Enumerable.Range(0, 25), visited.Take(25));
+            Assert.Equal(new[] { 0, 1 }, visited.Skip(25).Where(i => i != 12).Take(2));
+        }
+    }
+}
