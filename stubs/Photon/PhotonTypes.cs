@@ -26,7 +26,6 @@ public enum DisconnectCause
 
 public enum LobbyType
 {
-	Default,
 	SqlLobby
 }
 
@@ -102,8 +101,6 @@ public class RoomInfo
 	public int MaxPlayers { get; protected set; }
 	public virtual int PlayerCount { get { return count; } }
 	public int playerCount { get { return PlayerCount; } }
-	public bool open { get { return isOpen; } }
-	public bool visible { get { return isVisible; } }
 
 	internal RoomInfo(string name, int maxPlayers, int count, bool open, bool visible)
 	{
@@ -133,14 +130,14 @@ public class Room : RoomInfo
 	public override int PlayerCount { get { return players.Count; } }
 
 	/// <summary>Setting it tells the relay (a closed room can't be joined).</summary>
-	public new bool open
+	public bool open
 	{
 		get { return isOpen; }
 		set { isOpen = value; PhotonNetwork.SendRoomFlags(this); }
 	}
 
 	/// <summary>Setting it tells the relay (an invisible room is out of random matchmaking).</summary>
-	public new bool visible
+	public bool visible
 	{
 		get { return isVisible; }
 		set { isVisible = value; PhotonNetwork.SendRoomFlags(this); }

@@ -50,7 +50,7 @@ namespace UnityEngine
                 foreach (GameObject go in nodes)
                     foreach (Component c in go.components)
                         if (c is MonoBehaviour mb)
-                            PlayerLoop.StopCoroutines(mb, null, null);
+                            PlayerLoop.StopCoroutines(mb, null);
             }
             else if (PlayerLoop.ActiveInScene(this))
             {
@@ -89,39 +89,12 @@ namespace UnityEngine
             return default(T);
         }
 
-        public Component GetComponent(Type type)
-        {
-            foreach (Component c in components)
-                if (!c.destroyed && type.IsInstanceOfType(c))
-                    return c;
-            return null;
-        }
-
         public T[] GetComponents<T>()
         {
             List<T> result = new List<T>();
             foreach (Component c in components)
                 if (!c.destroyed && c is T t)
                     result.Add(t);
-            return result.ToArray();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            T[] found = GetComponentsInChildren<T>(includeInactive);
-            return found.Length > 0 ? found[0] : default(T);
-        }
-
-        // This object and its descendants, depth first; inactive ones only when asked.
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            List<GameObject> nodes = new List<GameObject>();
-            CollectNodes(nodes, includeInactive);
-            List<T> result = new List<T>();
-            foreach (GameObject go in nodes)
-                foreach (Component c in go.components)
-                    if (!c.destroyed && c is T t)
-                        result.Add(t);
             return result.ToArray();
         }
 

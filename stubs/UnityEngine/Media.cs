@@ -45,7 +45,6 @@ namespace UnityEngine
         }
 
         public void Pause() { m_Playing = false; }
-        public void Stop() { m_Playing = false; }
 
         public bool isPlaying { get { return m_Playing && isActiveAndEnabled && PlayerLoop.time < m_End; } }
     }

@@ -29,18 +29,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName)
         {
             if (methodName != null)
-                PlayerLoop.StopCoroutines(this, methodName, null);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine is not null)
-                PlayerLoop.StopCoroutines(this, null, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            PlayerLoop.StopCoroutines(this, null, null);
+                PlayerLoop.StopCoroutines(this, methodName);
         }
     }
 

@@ -34,8 +34,6 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
-        public static implicit operator bool(Object o) { return !IsNull(o); }
-
         public override bool Equals(object other)
         {
             Object o = other as Object;
@@ -63,11 +61,6 @@ namespace UnityEngine
             }
             obj.destroyPending = true;
             PlayerLoop.pendingDestroy.Add(obj);
-        }
-
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original);
         }
 
         public static T Instantiate<T>(T original) where T : Object

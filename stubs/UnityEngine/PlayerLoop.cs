@@ -246,14 +246,14 @@ namespace UnityEngine
             return c;
         }
 
-        // Stops the owner's coroutines: by name, one, or (both null) all.
-        internal static void StopCoroutines(MonoBehaviour owner, string methodName, Coroutine one)
+        // Stops the owner's coroutines: by name, or (null) all.
+        internal static void StopCoroutines(MonoBehaviour owner, string methodName)
         {
             foreach (Coroutine c in coroutines)
             {
                 if (!ReferenceEquals(c.owner, owner))
                     continue;
-                if (one is not null ? ReferenceEquals(c, one) : methodName == null || c.methodName == methodName)
+                if (methodName == null || c.methodName == methodName)
                     c.done = true;
             }
         }
@@ -386,7 +386,7 @@ namespace UnityEngine
                     if (m is not null)
                         Call(mb, m, null);
                 }
-                StopCoroutines(mb, null, null);
+                StopCoroutines(mb, null);
             }
             if (c is Transform)
                 return;

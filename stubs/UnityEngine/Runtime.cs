@@ -9,8 +9,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get { return PlayerLoop.DeltaTime; } }
-        public static float time { get { return (float)PlayerLoop.time; } }
-        public static int frameCount { get { return PlayerLoop.frameCount; } }
     }
 
     // Each message is one line on standard output.
@@ -35,7 +33,6 @@ namespace UnityEngine
     public enum NetworkReachability
     {
         NotReachable,
-        ReachableViaCarrierDataNetwork,
         ReachableViaLocalAreaNetwork
     }
 
@@ -87,11 +84,6 @@ namespace UnityEngine
             return Result<T>(m_ClassName + "." + methodName + "()");
         }
 
-        public void Call(string methodName, params object[] args)
-        {
-            Print(methodName, args);
-        }
-
         public void Dispose()
         {
         }
@@ -124,28 +116,4 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : Attribute
-    {
-        public readonly string header;
-        public HeaderAttribute(string header) { this.header = header; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public readonly float min, max;
-        public RangeAttribute(float min, float max) { this.min = min; this.max = max; }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : Attribute
-    {
-        public readonly string tooltip;
-        public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-    }
 }

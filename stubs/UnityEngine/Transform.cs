@@ -134,31 +134,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return m_Parent is null ? PlayerLoop.roots.IndexOf(gameObject) : m_Parent.children.IndexOf(this);
-        }
-
-        // A child by name, or a path of names separated by '/'; inactive children are found too.
-        public Transform Find(string n)
-        {
-            Transform t = this;
-            foreach (string part in n.Split('/'))
-            {
-                Transform next = null;
-                foreach (Transform c in t.children)
-                    if (!c.destroyed && c.name == part)
-                    {
-                        next = c;
-                        break;
-                    }
-                if (next is null)
-                    return null;
-                t = next;
-            }
-            return t;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return children.ToArray().GetEnumerator();
