@@ -7,9 +7,11 @@ namespace Ludo.Tests
     public class CheatTests
     {
         // The panel opens from its button; a forced 6 wakes a piece, a second lets the player tap a sleeping
-        // piece awake, and the third 6 in a row is still replaced by 1 to 4 on the dice.
-        [Fact]
-        public void ForcedSixesWakePiecesAndTheThirdIsReplaced()
+        // piece awake, and a third 6 in a row is still replaced by 1 to 4 on the dice; a 5 stands.
+        [Theory]
+        [InlineData(6, 1, 4)]
+        [InlineData(5, 5, 5)]
+        public void ForcedSixesWakePiecesAndTheThirdIsReplaced(int third, int low, int high)
         {
             Game.Boot();
             Play.Vs2AsBlue();
@@ -25,8 +27,9 @@ namespace Ludo.Tests
             Assert.Equal("12", Play.TileOf(board.bluePieces[1]));
             Assert.Equal(GameRules.Team.Blue, Play.Gm.CurrentTurn);
 
+            Play.Force(0, third);
             Game.Do("tap Dice");
-            Assert.InRange(GameRules.diceValue, 1, 4);
+            Assert.InRange(GameRules.diceValue, low, high);
             Assert.Contains("RollValue \"" + GameRules.diceValue + "\"", Game.Do("show BluePanel"));
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using gartaren.eleven.ludo;
 using Npgsql;
 using Xunit;
@@ -125,6 +126,33 @@ namespace Ludo.Tests
             Assert.Equal(gm.PlayerTeam, gm.CurrentTurn);
             Game.Wait(15);
             Assert.InRange(Play.Board.playerTurnSprite[me].fillAmount, 0.45f, 0.55f);
+        }
+
+        // J8, Vs3 alone: the two bots take the two seats in play after the player's (the one before it is
+        // empty) and the player keeps his own panel. A Blue seat is drawn again: its bots sat right before.
+        [Fact]
+        public void AloneInVs3TheBotsTakeTheOtherSeatsInPlay()
+        {
+            OwnDatabase();
+            Boot(false);
+            Game.Do(Guest("Rex"));
+            Boot(false);
+            Game.Do(Guest("Sam"));
+            Boot(false);
+            Game.Do(Guest("Ann"));
+            while (true)
+            {
+                Game.Do(Online("Vs3", 2));
+                Game.WaitUntil(() => Screens.CurrentScreen == ScreenManager.Screen.Game, 30);
+                if (Play.Gm.PlayerTeam != GameRules.Team.Blue)
+                    break;
+                Game.Do("call GameManager OnReplayGame");
+                Game.Wait(0.1f);
+            }
+            int me = (int)Play.Gm.PlayerTeam;
+            UILabel[] names = Game.Get<ProfileHandler>().playerNames;
+            Assert.Equal("Ann", names[me].text);
+            Assert.Equal(new[] { "Rex", "Sam" }, new[] { names[(me + 1) % 4].text, names[(me + 2) % 4].text }.OrderBy(n => n));
         }
 
         // J8: a Vs3 room with two players at the timeout: the master seats a bot (Green) and both copies start.

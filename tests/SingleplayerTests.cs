@@ -24,5 +24,25 @@ namespace Ludo.Tests
             string end = Game.Do("show End");
             Assert.Contains("Rank", end);
         }
+
+        // J5, Vs3 as Yellow (Green's seat empty): the Blue AI brings its last piece home and gets no bonus
+        // roll; the turn passes once, so Red's roll of 1 houses Red's piece in Red's home, and Yellow plays.
+        [Fact]
+        public void AFinishedTeamPassesItsTurnOnce()
+        {
+            Game.Boot();
+            Game.Do("set GameManager Versus Vs3", "call GameManager StartSingleplayer", "call GameManager VersusSelected",
+                "set GameManager PlayerTeam Yellow", "call GameManager LaunchSingleplayerGame");
+            BoardManager board = Play.Board;
+            Play.NearlyWon(board.bluePieces, 0, 10);
+            Play.Place(board.redPieces[0], 55, 29);
+            Play.Force(0, 4);
+            Play.Force(1, 1);
+            Play.Roll(3, 5); // no piece out: Yellow passes
+            Assert.True(Play.Gm.blueHasFinishedGame);
+            Assert.Equal("RedHome", board.redPieces[0].transform.parent.name);
+            Assert.Contains("Score \"1\"", Game.Do("show RedPanel"));
+            Assert.Equal(GameRules.Team.Yellow, Play.Gm.CurrentTurn);
+        }
     }
 }

@@ -703,7 +703,7 @@ namespace gartaren.eleven.ludo
             {
                 if (previous2Roll == 6)
                 {
-                    if (previous1Roll == 6)
+                    if (previous1Roll == 6 && GameRules.diceValue == 6)
                     {
                         GameRules.diceValue = r.Next(1, 5);
                     }
@@ -1619,33 +1619,33 @@ namespace gartaren.eleven.ludo
                 winnerCount++;
                 gameFinished++;
 
-                // The finisher's turn is passed on at once, so a win during its own bonus roll
-                // does not give it another turn.
+                // The finisher gets no bonus roll: a 6 is changed to 7, so the PostMove that ends
+                // the move (on every device, online) passes its turn on once.
+                if (GameRules.diceValue == 6)
+                {
+                    GameRules.diceValue = 7;
+                }
                 switch (winningTeam)
                 {
                     case GameRules.Team.Blue:
                         blueHasFinishedGame = true;
                         _board.regionWinnerIndicator[0].SetActive(true);
                         _board.regionWinnerIndicator[0].transform.GetChild(1).gameObject.SetActive(true);
-                        PostBlueTeamTurn();
                         break;
                     case GameRules.Team.Red:
                         redHasFinishedGame = true;
                         _board.regionWinnerIndicator[1].SetActive(true);
                         _board.regionWinnerIndicator[1].transform.GetChild(1).gameObject.SetActive(true);
-                        PostRedTeamTurn();
                         break;
                     case GameRules.Team.Green:
                         greenHasFinishedGame = true;
                         _board.regionWinnerIndicator[2].SetActive(true);
                         _board.regionWinnerIndicator[2].transform.GetChild(1).gameObject.SetActive(true);
-                        PostGreenTeamTurn();
                         break;
                     case GameRules.Team.Yellow:
                         yellowHasFinishedGame = true;
                         _board.regionWinnerIndicator[3].SetActive(true);
                         _board.regionWinnerIndicator[3].transform.GetChild(1).gameObject.SetActive(true);
-                        PostYellowTeamTurn();
                         break;
                     default:
                         break;
@@ -2631,10 +2631,10 @@ namespace gartaren.eleven.ludo
                 {
                     OnlineTag = GameRules.OnlinePlayerTag.Player4;
                 }
-                // In three-player games the bots are always tagged Player2 and Player3, whatever
-                // seat the player has.
-                fakePlayer1Tag = GameRules.OnlinePlayerTag.Player2;
-                fakePlayer2Tag = GameRules.OnlinePlayerTag.Player3;
+                // In three-player games the bots take the two seats after the player's; the seat
+                // just before it stays empty (see PreBoardInit).
+                fakePlayer1Tag = (GameRules.OnlinePlayerTag)(((int)OnlineTag + 1) % 4);
+                fakePlayer2Tag = (GameRules.OnlinePlayerTag)(((int)OnlineTag + 2) % 4);
 
                 _screenManager.LoadLocalProfile();
                 _screenManager.LoadOpponentProfile(1, _database.fakePlayerModes[0], _database.fakePlayerID[0], _database.fakePlayerNames[0], _database.fakePlayerPhotoID[0], _database.fakePlayerLevels[0], fakePlayer1Tag);

@@ -5,7 +5,7 @@ namespace gartaren.eleven.ludo{
 	/// <summary>
 	/// Shows and hides the game's screens and fills their labels. Full screens replace each other
 	/// through Show; the end, disconnected and exit screens sit under backdropOverlay and are shown
-	/// over the game, so hiding the overlay (as TriggerResetGame does) hides them too.
+	/// over the game. A new game (a rematch too) closes the end screens in ShowGame.
 	/// </summary>
 	public class ScreenManager : MonoBehaviour {
 
@@ -281,9 +281,12 @@ namespace gartaren.eleven.ludo{
 		}
 
 		// The search is over, whatever started the match, and the music replaces the search sound.
+		// The last game's end screens close.
 		void ShowGame(){
 			findingMatch = false;
 			Show(gameScreen, Screen.Game);
+			endScreen.SetActive(false);
+			localEndScreen.SetActive(false);
 			_sound.PlayBGMusic();
 		}
 
