@@ -20,7 +20,7 @@ namespace LudoStart
 			// Login
 			screens.loginScreen = Hidden(ui, "Login");
 			Transform t = screens.loginScreen.transform;
-			Label(t, "Title", "LUDO LIVE", 0f, 200f);
+			Child(t, "Title", 0f, 200f); // the title art's place
 			Button(t, "Guest", game, "OnGuestLogin", 0f, -60f);
 			Button(t, "Facebook", game, "OnFacebookLogin", 0f, -120f);
 
@@ -44,7 +44,7 @@ namespace LudoStart
 			// Main menu
 			screens.mainMenuScreen = Hidden(ui, "MainMenu");
 			t = screens.mainMenuScreen.transform;
-			screens.titleAnimation = Label(t, "TitleAnimation", "LUDO LIVE", 0f, 250f).gameObject;
+			screens.titleAnimation = Child(t, "TitleAnimation", 0f, 250f); // the title art's place
 			screens.profilePicture = Sprite2D(t, "Picture", screens.avatars[0], -200f, 380f);
 			screens.nameLabel = Label(t, "Name", string.Empty, -120f, 390f);
 			screens.levelLabel = Label(t, "Level", string.Empty, -120f, 360f);
