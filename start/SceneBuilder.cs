@@ -114,6 +114,9 @@ namespace LudoStart
 			sound.sfxOnSprite = Sprite.Create("SfxOn");
 			sound.sfxOffSprite = Sprite.Create("SfxOff");
 			sound.backgroundMusic = AudioClip.Create("BackgroundMusic", 120f);
+			// The music source holds its clip in the scene, so the toggle plays it before any game, and loops.
+			sound.backgroundSource.clip = sound.backgroundMusic;
+			sound.backgroundSource.loop = true;
 			sound.buttonClick = AudioClip.Create("ButtonClick", 0.2f);
 			sound.diceRoll = AudioClip.Create("DiceRoll", 0.8f);
 			sound.pawnMove = AudioClip.Create("PawnMove", 0.2f);

@@ -21,12 +21,15 @@ namespace Ludo.Tests
         {
             Game.Boot();
             LogIn();
+            Game.Wait(200); // past the clip's 120 s: the music loops
             Assert.Contains("(playing BackgroundMusic)", Game.Do("show SoundManager"));
             Game.Do("tap Music", "tap Sfx");
             Game.Restart();
             string menu = Game.Do("show MainMenu");
             Assert.Contains("Music [MusicOff]", menu);
             Assert.Contains("Sfx [SfxOff]", menu);
+            Assert.Contains("Music (playing BackgroundMusic)", Game.Do("tap Music", "show SoundManager"));
+            Game.Do("tap Music"); // off again
             Play.Vs2AsBlue();
             Game.Do("tap Dice");
             Assert.DoesNotContain("(playing", Game.Do("show SoundManager"));

@@ -29,10 +29,12 @@ namespace UnityEngine
         }
     }
 
-    // Plays the clip for its length of simulated time; does nothing when disabled or inactive.
+    // Plays the clip for its length of simulated time, or until paused when it loops; does nothing when
+    // disabled or inactive.
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
+        public bool loop;
         [NonSerialized] bool m_Playing;
         [NonSerialized] double m_End;
 
@@ -46,7 +48,7 @@ namespace UnityEngine
 
         public void Pause() { m_Playing = false; }
 
-        public bool isPlaying { get { return m_Playing && isActiveAndEnabled && PlayerLoop.time < m_End; } }
+        public bool isPlaying { get { return m_Playing && isActiveAndEnabled && (loop || PlayerLoop.time < m_End); } }
     }
 
     public class Collider : Component
