@@ -61,6 +61,7 @@ namespace LudoStart
 			MakeButton(sound.backgroundMusicSprite.gameObject, sound, "ToggleBackgroundMusic");
 			sound.otherAudioSprite = Sprite2D(t, "Sfx", sound.sfxOnSprite, 220f, -250f);
 			MakeButton(sound.otherAudioSprite.gameObject, sound, "ToggleSfxSounds");
+			Button(t, "Exit", screens, "ShowExitScreen", 200f, 320f);
 
 			// Player count (GameManager.Versus, then VersusSelected)
 			screens.versus_Screen = Hidden(ui, "Versus");

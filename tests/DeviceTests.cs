@@ -70,12 +70,13 @@ namespace Ludo.Tests
         public void NativeAdButtonsAndExit()
         {
             Game.Boot();
+            LogIn();
             Assert.Contains("Ad: native ad shown", Game.Do("tap ShowAd"));
             Assert.Contains("Status \"SHOW\"", Game.Do("show NativeAd"));
             Assert.Contains("Ad: native ad hidden", Game.Do("tap HideAd"));
             Assert.Contains("Status \"HIDE\"", Game.Do("show NativeAd"));
-            Game.Do("tap ShowAd");
-            string exit = Game.Do("call GameManager ExitGame");
+            Game.Do("tap ShowAd", "tap Exit");
+            string exit = Game.Do("tap ExitYes");
             Assert.False(AdHelper.instance.nativeAdShown);
             Assert.Contains("currentActivity.moveTaskToBack(true)", exit);
         }

@@ -137,6 +137,12 @@ namespace gartaren.eleven.ludo{
 			titleAnimation.SetActive(show);
 		}
 
+		// The exit popup over the main menu; GameManager.ExitGame hides both again.
+		public void ShowExitScreen(){
+			backdropOverlay.SetActive(true);
+			exitScreen.SetActive(true);
+		}
+
 		/****************BEFORE THE MATCH****************/
 		/// <summary>
 		/// Local play goes to its settings screen, private rooms to the create/join choice, every
