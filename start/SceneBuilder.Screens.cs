@@ -109,6 +109,7 @@ namespace LudoStart
 
 			screens.joinFailedScreen = Hidden(ui, "JoinFailed");
 			Label(screens.joinFailedScreen.transform, "Message", "ROOM NOT FOUND");
+			Button(screens.joinFailedScreen.transform, "Back", game, "OnReplayGame", 0f, -80f);
 
 			// Finding a match: one name holder a seat, 0 the local player
 			screens.findingMatchingScreen = Hidden(ui, "FindingMatch");

@@ -169,7 +169,7 @@ namespace Ludo.Tests
             Assert.Equal(10000, Stats.gold);
         }
 
-        // J9: a code no room has gives the join-failed screen.
+        // J9: a code no room has gives the join-failed screen, whose Back button returns to the main menu.
         [Fact]
         public void WrongPrivateRoomCodeShowsJoinFailed()
         {
@@ -179,6 +179,8 @@ namespace Ludo.Tests
                 "set ScreenManager joinRoomString.text 1234", "call GameManager JoinPrivateRoom");
             Game.WaitUntil(() => Screens.CurrentScreen == ScreenManager.Screen.JoinFailed, 30);
             Assert.True(Screens.joinFailedScreen.activeSelf);
+            Game.Do("tap Back");
+            Game.WaitUntil(() => Screens.CurrentScreen == ScreenManager.Screen.MainMenu, 30);
         }
 
         // J10: chat and emoticons reach the other copy, on the panel of the sender's team, both ways.
