@@ -36,9 +36,9 @@ namespace gartaren.eleven.ludo{
 						"ON CONFLICT (id) DO UPDATE SET name = EXCLUDED.name, login_mode = EXCLUDED.login_mode, " +
 						"photo_id = EXCLUDED.photo_id, wins = EXCLUDED.wins, loses = EXCLUDED.loses, " +
 						"gold = EXCLUDED.gold, experience = EXCLUDED.experience", connection)){
-						command.Parameters.AddWithValue("id", Value(id));
-						command.Parameters.AddWithValue("name", Value(name));
-						command.Parameters.AddWithValue("mode", Value(loginMode));
+						command.Parameters.AddWithValue("id", id);
+						command.Parameters.AddWithValue("name", name);
+						command.Parameters.AddWithValue("mode", loginMode);
 						command.Parameters.AddWithValue("photo", photoId);
 						command.Parameters.AddWithValue("wins", wins);
 						command.Parameters.AddWithValue("loses", loses);
@@ -68,15 +68,15 @@ namespace gartaren.eleven.ludo{
 					connection.Open();
 					using(NpgsqlCommand command = new NpgsqlCommand(
 						"SELECT login_mode, id, name, photo_id, level FROM players " +
-						"WHERE id IS DISTINCT FROM @id ORDER BY random() LIMIT @count", connection)){
-						command.Parameters.AddWithValue("id", NpgsqlTypes.NpgsqlDbType.Text, Value(id));
+						"WHERE id <> @id ORDER BY random() LIMIT @count", connection)){
+						command.Parameters.AddWithValue("id", id);
 						command.Parameters.AddWithValue("count", FakePlayerCount);
 						using(NpgsqlDataReader reader = command.ExecuteReader()){
 							for(int i = 0; i < FakePlayerCount && reader.Read(); i++){
-								fakePlayerModes[i] = reader.IsDBNull(0) ? string.Empty : reader.GetString(0);
+								fakePlayerModes[i] = reader.GetString(0);
 								fakePlayerID[i] = reader.GetString(1);
-								fakePlayerNames[i] = reader.IsDBNull(2) ? string.Empty : reader.GetString(2);
-								fakePlayerPhotoID[i] = reader.IsDBNull(3) ? 0 : reader.GetInt32(3);
+								fakePlayerNames[i] = reader.GetString(2);
+								fakePlayerPhotoID[i] = reader.GetInt32(3);
 								fakePlayerLevels[i] = reader.GetInt32(4);
 							}
 						}
@@ -86,11 +86,6 @@ namespace gartaren.eleven.ludo{
 			catch(Exception e){
 				Debug.Log("Database error: " + e.Message);
 			}
-		}
-
-		// A missing string is stored as NULL.
-		static object Value(string text){
-			return text == null ? (object)DBNull.Value : text;
 		}
 	}
 }

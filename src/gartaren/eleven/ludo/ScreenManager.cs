@@ -346,17 +346,12 @@ namespace gartaren.eleven.ludo{
 		}
 
 		/****************CHAT****************/
-		// The local team's index in the board's team order (Blue, Red, Green, Yellow).
-		int LocalTeamIndex(){
-			return (int)_gameManager.PlayerTeam;
-		}
-
 		public void SendChat(){
-			_gameManager._photon.photonView.RPC("SendChatMessage", PhotonTargets.Others, chatInput.text, LocalTeamIndex());
+			_gameManager._photon.photonView.RPC("SendChatMessage", PhotonTargets.Others, chatInput.text, (int)_gameManager.PlayerTeam);
 		}
 
 		public void SendEmoticon(int index){
-			_gameManager._photon.photonView.RPC("SendEmoticonMessage", PhotonTargets.Others, index, LocalTeamIndex());
+			_gameManager._photon.photonView.RPC("SendEmoticonMessage", PhotonTargets.Others, index, (int)_gameManager.PlayerTeam);
 		}
 
 		public void DisplayChatOppn(string text, int teamIndex){
