@@ -66,8 +66,7 @@ public class GoTween
     float elapsed;
     bool started;
     bool destroyed;
-
-    public bool isComplete { get; private set; }
+    bool complete;
 
     internal GoTween(Transform target, float duration, GoTweenConfig config)
     {
@@ -86,7 +85,7 @@ public class GoTween
     /// <summary>Advances by dt; false once the tween is done with (complete, destroyed or orphaned).</summary>
     internal bool Advance(float dt)
     {
-        if (destroyed || isComplete || target == null)
+        if (destroyed || complete || target == null)
         {
             return false;
         }
@@ -106,7 +105,7 @@ public class GoTween
         }
         if (t >= 1f)
         {
-            isComplete = true;
+            complete = true;
             return false;
         }
         return true;
@@ -117,7 +116,6 @@ public class GoTween
 public class GoTweenConfig
 {
     internal readonly List<AbstractTweenProperty> properties = new List<AbstractTweenProperty>();
-    internal GoEaseType easeType = GoEaseType.Linear;
 
     public GoTweenConfig addTweenProperty(AbstractTweenProperty property)
     {
@@ -128,18 +126,12 @@ public class GoTweenConfig
     /// <summary>Only Linear exists, which is what the tweens do.</summary>
     public GoTweenConfig setEaseType(GoEaseType easeType)
     {
-        this.easeType = easeType;
         return this;
     }
 
     public GoTweenConfig localPosition(Vector3 endValue, bool isRelative = false)
     {
         return addTweenProperty(new PositionTweenProperty(endValue, isRelative, true));
-    }
-
-    public GoTweenConfig position(Vector3 endValue, bool isRelative = false)
-    {
-        return addTweenProperty(new PositionTweenProperty(endValue, isRelative, false));
     }
 }
 
@@ -218,7 +210,7 @@ public static class GoKitTweenExtensions
 {
     public static GoTween positionTo(this Transform self, float duration, Vector3 endValue, bool isRelative = false)
     {
-        return Go.to(self, duration, new GoTweenConfig().position(endValue, isRelative));
+        return Go.to(self, duration, new GoTweenConfig().addTweenProperty(new PositionTweenProperty(endValue, isRelative)));
     }
 
     public static GoTween localPositionTo(this Transform self, float duration, Vector3 endValue, bool isRelative = false)

@@ -104,7 +104,7 @@ public static class PhotonNetwork
 		ResetState();
 	}
 
-	/// <summary>Joins an open, visible room with these max players and lobby properties; else OnPhotonRandomJoinFailed.</summary>
+	/// <summary>Joins a visible room with these max players and lobby properties; else OnPhotonRandomJoinFailed.</summary>
 	public static bool JoinRandomRoom(ExitGames.Client.Photon.Hashtable expectedCustomRoomProperties, byte expectedMaxPlayers)
 	{
 		if (!CanEnterRoom("JoinRandomRoom"))
@@ -147,7 +147,7 @@ public static class PhotonNetwork
 		});
 	}
 
-	/// <summary>Joins the room of that name; missing, closed or full: OnPhotonJoinRoomFailed.</summary>
+	/// <summary>Joins the room of that name; missing or full: OnPhotonJoinRoomFailed.</summary>
 	public static bool JoinRoom(string roomName)
 	{
 		if (!CanEnterRoom("JoinRoom"))
@@ -167,11 +167,11 @@ public static class PhotonNetwork
 		}
 	}
 
-	internal static void SendRoomFlags(Room r)
+	internal static void SendVisible(Room r)
 	{
 		if (r == currentRoom)
 		{
-			Send(new JsonObject { ["op"] = "flags", ["open"] = r.open, ["visible"] = r.visible });
+			Send(new JsonObject { ["op"] = "visible", ["visible"] = r.visible });
 		}
 	}
 
@@ -296,7 +296,7 @@ public static class PhotonNetwork
 			case "joined":
 			{
 				var r = (JsonObject)msg["room"];
-				var joined = new Room((string)r["name"], (int)r["max"], (bool)r["open"], (bool)r["visible"]);
+				var joined = new Room((int)r["max"], (bool)r["visible"]);
 				foreach (JsonNode p in (JsonArray)msg["players"])
 				{
 					int actor = (int)p["actor"];
@@ -365,10 +365,10 @@ public static class PhotonNetwork
 				}
 				break;
 			}
-			case "flags":
+			case "visible":
 				if (currentRoom != null)
 				{
-					currentRoom.SetFlags((bool)msg["open"], (bool)msg["visible"]);
+					currentRoom.SetVisible((bool)msg["visible"]);
 				}
 				break;
 			case "rpc":
@@ -543,7 +543,7 @@ public static class PhotonNetwork
 		{
 			foreach (JsonNode r in rooms)
 			{
-				list.Add(new RoomInfo((string)r["name"], (int)r["max"], (int)r["count"], (bool)r["open"], (bool)r["visible"]));
+				list.Add(new RoomInfo((int)r["max"], (int)r["count"], (bool)r["visible"]));
 			}
 		}
 		return list.ToArray();

@@ -32,13 +32,8 @@ public enum LobbyType
 /// <summary>A named lobby. The relay keeps one list of rooms, so the lobby is only carried along.</summary>
 public class TypedLobby
 {
-	public string Name;
-	public LobbyType Type;
-
 	public TypedLobby(string name, LobbyType type)
 	{
-		Name = name;
-		Type = type;
 	}
 }
 
@@ -84,36 +79,23 @@ public class PhotonPlayer
 	{
 		nickName = nick ?? "";
 	}
-
-	public override string ToString()
-	{
-		return "#" + ID + " '" + nickName + "'";
-	}
 }
 
 /// <summary>A room as the relay lists it to the lobby.</summary>
 public class RoomInfo
 {
 	protected int count;
-	protected bool isOpen, isVisible;
+	protected bool isVisible;
 
-	public string name { get; protected set; }
 	public int MaxPlayers { get; protected set; }
 	public virtual int PlayerCount { get { return count; } }
 	public int playerCount { get { return PlayerCount; } }
 
-	internal RoomInfo(string name, int maxPlayers, int count, bool open, bool visible)
+	internal RoomInfo(int maxPlayers, int count, bool visible)
 	{
-		this.name = name;
 		MaxPlayers = maxPlayers;
 		this.count = count;
-		isOpen = open;
 		isVisible = visible;
-	}
-
-	public override string ToString()
-	{
-		return "Room '" + name + "' " + PlayerCount + "/" + MaxPlayers;
 	}
 }
 
@@ -123,30 +105,22 @@ public class Room : RoomInfo
 	internal readonly List<PhotonPlayer> players = new List<PhotonPlayer>();
 	internal int masterActor;
 
-	internal Room(string name, int maxPlayers, bool open, bool visible) : base(name, maxPlayers, 0, open, visible)
+	internal Room(int maxPlayers, bool visible) : base(maxPlayers, 0, visible)
 	{
 	}
 
 	public override int PlayerCount { get { return players.Count; } }
 
-	/// <summary>Setting it tells the relay (a closed room can't be joined).</summary>
-	public bool open
-	{
-		get { return isOpen; }
-		set { isOpen = value; PhotonNetwork.SendRoomFlags(this); }
-	}
-
 	/// <summary>Setting it tells the relay (an invisible room is out of random matchmaking).</summary>
 	public bool visible
 	{
 		get { return isVisible; }
-		set { isVisible = value; PhotonNetwork.SendRoomFlags(this); }
+		set { isVisible = value; PhotonNetwork.SendVisible(this); }
 	}
 
 	/// <summary>Relay updates, without echoing them back.</summary>
-	internal void SetFlags(bool open, bool visible)
+	internal void SetVisible(bool visible)
 	{
-		isOpen = open;
 		isVisible = visible;
 	}
 }

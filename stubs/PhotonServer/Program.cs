@@ -2,15 +2,15 @@
 //
 // Protocol: one JSON object per line, both ways, over TCP.
 // Client -> relay ("op"):
-//   hello {version}                                  -> lobby {rooms:[{name,max,count,open,visible}]}
+//   hello {version}                                  -> lobby {rooms:[{max,count,visible}]}
 //   random {max, props, nick}                        -> joined | randomFailed {msg}
 //   create {name|null, max, props, lobbyProps, nick} -> joined | createFailed {msg}
 //   join {name, nick}                                -> joined | joinFailed {msg}
-//   leave | nick {nick} | flags {open, visible} | rpc {view, method, args}
+//   leave | nick {nick} | visible {visible} | rpc {view, method, args}
 // Relay -> client ("ev"):
-//   joined {room:{name,max,open,visible}, players:[{actor,nick}], actor, master}
+//   joined {room:{max,visible}, players:[{actor,nick}], actor, master}
 //   playerJoined {actor, nick, master} | playerLeft {actor, master} | nick {actor, nick}
-//   flags {open, visible} | rpc {actor, view, method, args} | lobby {rooms} (to clients not in a room, on changes)
+//   visible {visible} | rpc {actor, view, method, args} | lobby {rooms} (to clients not in a room, on changes)
 // A closed or broken connection is a leave.
 using System;
 using System.Collections.Concurrent;
@@ -41,7 +41,7 @@ static class Program
 	{
 		public string name, version;
 		public int max;
-		public bool open = true, visible = true;
+		public bool visible = true;
 		public JsonObject props = new JsonObject();
 		public HashSet<string> lobbyProps = new HashSet<string>();
 		public readonly List<Client> players = new List<Client>(); // join order; the first is the master
@@ -192,7 +192,7 @@ static class Program
 				}
 				int max = (int)msg["max"];
 				var expected = msg["props"] as JsonObject ?? new JsonObject();
-				Room match = rooms.FirstOrDefault(r => r.version == c.version && r.open && r.visible
+				Room match = rooms.FirstOrDefault(r => r.version == c.version && r.visible
 					&& (r.max == 0 || r.players.Count < r.max) && (max == 0 || r.max == max)
 					&& expected.All(p => r.lobbyProps.Contains(p.Key) && r.props[p.Key] != null && p.Value != null
 						&& r.props[p.Key].ToJsonString() == p.Value.ToJsonString()));
@@ -241,7 +241,6 @@ static class Program
 				Room room = rooms.FirstOrDefault(r => r.name == name && r.version == c.version);
 				string why = c.room != null ? "already in a room"
 					: room == null ? "No room named " + name
-					: !room.open ? "Room " + name + " is closed"
 					: room.max != 0 && room.players.Count >= room.max ? "Room " + name + " is full" : null;
 				if (why != null)
 				{
@@ -262,12 +261,11 @@ static class Program
 					ToOthers(c, new JsonObject { ["ev"] = "nick", ["actor"] = c.actor, ["nick"] = c.nick });
 				}
 				break;
-			case "flags":
+			case "visible":
 				if (c.room != null)
 				{
-					c.room.open = (bool)msg["open"];
 					c.room.visible = (bool)msg["visible"];
-					ToOthers(c, new JsonObject { ["ev"] = "flags", ["open"] = c.room.open, ["visible"] = c.room.visible });
+					ToOthers(c, new JsonObject { ["ev"] = "visible", ["visible"] = c.room.visible });
 					UpdateLobby();
 				}
 				break;
@@ -305,7 +303,7 @@ static class Program
 		Send(c, new JsonObject
 		{
 			["ev"] = "joined",
-			["room"] = new JsonObject { ["name"] = room.name, ["max"] = room.max, ["open"] = room.open, ["visible"] = room.visible },
+			["room"] = new JsonObject { ["max"] = room.max, ["visible"] = room.visible },
 			["players"] = players,
 			["actor"] = c.actor,
 			["master"] = master
@@ -358,7 +356,7 @@ static class Program
 		{
 			if (r.visible && r.version == version)
 			{
-				list.Add(new JsonObject { ["name"] = r.name, ["max"] = r.max, ["count"] = r.players.Count, ["open"] = r.open, ["visible"] = r.visible });
+				list.Add(new JsonObject { ["max"] = r.max, ["count"] = r.players.Count, ["visible"] = r.visible });
 			}
 		}
 		return new JsonObject { ["ev"] = "lobby", ["rooms"] = list };
