@@ -13,20 +13,10 @@ namespace UnityEngine
         static readonly Dictionary<Type, FieldInfo[]> fieldCache = new Dictionary<Type, FieldInfo[]>();
         static readonly object Skip = new object();     // a value not copied: the clone keeps its own
 
-        internal static Object Clone(Object original)
+        internal static GameObject Clone(GameObject source)
         {
-            if (original is null || original.destroyed)
+            if (source is null || source.destroyed)
                 throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject;
-            if (source is null && original is Component oc)
-                source = oc.gameObject;
-            if (source is null)
-            {
-                // A plain asset (Sprite, AudioClip).
-                Object copy = (Object)MemberwiseCopy(original);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
 
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             List<Component> sources = new List<Component>();
@@ -41,13 +31,7 @@ namespace UnityEngine
             // Awake at once on the clone's active behaviours, as Unity.
             if (PlayerLoop.ActiveInScene(clone))
                 PlayerLoop.AwakeTree(clone);
-            return (Object)map[original];
-        }
-
-        static object MemberwiseCopy(object o)
-        {
-            MethodInfo mc = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
-            return mc.Invoke(o, null);
+            return clone;
         }
 
         static GameObject CloneNode(GameObject src, Transform parent, Dictionary<object, object> map, List<Component> sources)

@@ -99,7 +99,7 @@ namespace UnityEngine
         }
 
         // Calls the method on every MonoBehaviour of this object (disabled ones too); inactive objects get nothing.
-        public void SendMessage(string methodName, object value = null)
+        public void SendMessage(string methodName)
         {
             if (!activeInHierarchy)
                 return;
@@ -108,12 +108,11 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour mb) || c.destroyed)
                     continue;
-                MethodInfo m = PlayerLoop.FindMessage(mb.GetType(), methodName, value);
+                MethodInfo m = PlayerLoop.FindMethod(mb.GetType(), methodName);
                 if (m is null)
                     continue;
                 received = true;
-                object[] args = m.GetParameters().Length == 0 ? null : new object[] { value };
-                PlayerLoop.Call(mb, m, args);
+                PlayerLoop.Call(mb, m);
             }
             if (!received)
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");

@@ -4,7 +4,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    // Awake, Start, Update and OnDestroy are found by name (any visibility) and called by PlayerLoop.
+    // Awake, Start and Update are found by name (any visibility) and called by PlayerLoop.
     public class MonoBehaviour : Behaviour
     {
         internal bool awoken, started;
@@ -48,14 +48,13 @@ namespace UnityEngine
         }
     }
 
-    // A running coroutine; yielding it waits until it ends.
+    // A running coroutine.
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
         internal IEnumerator routine;
         internal string methodName;
         internal bool done;
-        internal Coroutine waitFor;
         internal double resumeAt;
         internal int resumeFrame;
 

@@ -63,9 +63,9 @@ namespace UnityEngine
             PlayerLoop.pendingDestroy.Add(obj);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
+        public static GameObject Instantiate(GameObject original)
         {
-            return (T)Cloner.Clone(original);
+            return Cloner.Clone(original);
         }
 
         public static void DontDestroyOnLoad(Object target)

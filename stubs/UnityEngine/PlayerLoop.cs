@@ -45,7 +45,7 @@ namespace UnityEngine
                     b.started = true;
                     MethodInfo m = FindMethod(b.GetType(), "Start");
                     if (m is not null)
-                        Call(b, m, null);
+                        Call(b, m);
                 }
 
             foreach (MonoBehaviour b in snapshot)
@@ -54,7 +54,7 @@ namespace UnityEngine
                     continue;
                 MethodInfo m = FindMethod(b.GetType(), "Update");
                 if (m is not null && b.m_Enabled && ActiveInScene(b))
-                    Call(b, m, null);
+                    Call(b, m);
             }
 
             RunCoroutines();
@@ -155,7 +155,7 @@ namespace UnityEngine
             b.awoken = true;
             MethodInfo m = FindMethod(b.GetType(), "Awake");
             if (m is not null)
-                Call(b, m, null);
+                Call(b, m);
         }
 
         // Awake on the subtree's active behaviours not yet awoken (Instantiate, SetActive(true)).
@@ -189,30 +189,12 @@ namespace UnityEngine
             return found;
         }
 
-        // SendMessage's receiver: one taking the value, else a parameterless one.
-        internal static MethodInfo FindMessage(Type type, string name, object value)
-        {
-            for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (m.Name != name)
-                        continue;
-                    ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 1 && value != null && ps[0].ParameterType.IsInstanceOfType(value))
-                        return m;
-                }
-            return FindMethod(type, name);
-        }
-
-        // Calls a game method; an exception is printed and the loop goes on, as in Unity. A coroutine
-        // returned (e.g. IEnumerator Start) is started.
-        internal static void Call(MonoBehaviour b, MethodInfo m, object[] args)
+        // Calls a game method; an exception is printed and the loop goes on, as in Unity.
+        internal static void Call(MonoBehaviour b, MethodInfo m)
         {
             try
             {
-                object result = m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, args, null);
-                if (result is IEnumerator routine)
-                    StartCoroutine(b, routine, null);
+                m.Invoke(b, BindingFlags.DoNotWrapExceptions, null, null, null);
             }
             catch (Exception e)
             {
@@ -269,28 +251,13 @@ namespace UnityEngine
                     c.done = true;
                     continue;
                 }
-                if (frameCount >= c.resumeFrame && time + Epsilon >= c.resumeAt && (c.waitFor is null || c.waitFor.done))
+                if (frameCount >= c.resumeFrame && time + Epsilon >= c.resumeAt)
                     Step(c);
-                if (c.done)
-                    ResumeWaiters(c);
             }
             coroutines.RemoveAll(c => c.done);
         }
 
-        // Those waiting on a coroutine that just ended go on in the same frame, as in Unity.
-        static void ResumeWaiters(Coroutine finished)
-        {
-            foreach (Coroutine w in coroutines.ToArray())
-                if (!w.done && ReferenceEquals(w.waitFor, finished) && frameCount >= w.resumeFrame
-                    && !w.owner.destroyed && w.owner.m_GameObject.activeInHierarchy)
-                {
-                    Step(w);
-                    if (w.done)
-                        ResumeWaiters(w);
-                }
-        }
-
-        // Advances the routine to its next yield and notes what it waits for.
+        // Advances the routine to its next yield and notes how long it waits (the game yields WaitForSeconds only).
         static void Step(Coroutine c)
         {
             bool more;
@@ -310,16 +277,8 @@ namespace UnityEngine
                 c.done = true;
                 return;
             }
-            object y = c.routine.Current;
-            c.waitFor = null;
-            c.resumeAt = 0;
+            c.resumeAt = c.routine.Current is WaitForSeconds w ? time + w.seconds : 0;
             c.resumeFrame = frameCount + 1;
-            if (y is WaitForSeconds w)
-                c.resumeAt = time + w.seconds;
-            else if (y is Coroutine other)
-                c.waitFor = other;
-            else if (y is IEnumerator nested)
-                c.waitFor = StartCoroutine(c.owner, nested, null);
         }
 
         // ---- end of frame ----
@@ -356,7 +315,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
         }
 
-        // Now: the subtree, its components (OnDestroy on awoken behaviours), and its place in the parent.
+        // Now: the subtree, its components (their coroutines stopped), and its place in the parent.
         static void DestroyGameObject(GameObject go)
         {
             if (go.destroyed)
@@ -379,15 +338,7 @@ namespace UnityEngine
             if (c.destroyed || (c is Transform && detach))
                 return;
             if (c is MonoBehaviour mb)
-            {
-                if (mb.awoken)
-                {
-                    MethodInfo m = FindMethod(mb.GetType(), "OnDestroy");
-                    if (m is not null)
-                        Call(mb, m, null);
-                }
                 StopCoroutines(mb, null);
-            }
             if (c is Transform)
                 return;
             c.destroyed = true;

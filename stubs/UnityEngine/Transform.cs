@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine (UnityEngine): Transform, the position, rotation and scale of a GameObject
 // relative to its parent, and its place in the hierarchy.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public sealed class Transform : Component, IEnumerable
+    public sealed class Transform : Component
     {
         internal Transform m_Parent;
         internal readonly List<Transform> children = new List<Transform>();   // a destroyed child stays until the end of the frame
@@ -132,11 +131,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return children.ToArray().GetEnumerator();
         }
     }
 }
