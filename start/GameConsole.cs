@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
 using System.Text;
@@ -14,7 +13,7 @@ namespace LudoStart
 	//   tap <name>     wait <seconds>     show [name]     quit
 	public static class GameConsole
 	{
-		const BindingFlags Members = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly;
+		const BindingFlags Members = BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly;
 
 		public static void Execute(string line)
 		{
@@ -44,29 +43,12 @@ namespace LudoStart
 			}
 		}
 
-		// `error: <message>`, with the first frame of the game's own code (src/) when there is one.
-		internal static void PrintError(Exception e)
+		// `error: <message>`.
+		static void PrintError(Exception e)
 		{
 			while (e is TargetInvocationException && e.InnerException != null)
 				e = e.InnerException;
-			string where = "";
-			foreach (StackFrame f in new StackTrace(e, true).GetFrames())
-			{
-				string file = (f.GetFileName() ?? "").Replace('\\', '/');
-				if (!file.Contains("/src/") || file.Contains("/stubs/") || file.Contains("/start/") || file.Contains("/tests/"))
-					continue;
-				MethodBase m = f.GetMethod();
-				Type t = m.DeclaringType;
-				string method = m.Name;
-				if (t != null && t.Name.StartsWith("<") && t.DeclaringType != null) // coroutine / lambda
-				{
-					method = t.Name.Substring(1, Math.Max(0, t.Name.IndexOf('>') - 1));
-					t = t.DeclaringType;
-				}
-				where = " (at " + (t != null ? t.Name + "." : "") + method + ", " + file.Substring(file.LastIndexOf("/src/") + 1) + ":" + f.GetFileLineNumber() + ")";
-				break;
-			}
-			Console.WriteLine("error: " + e.Message + where);
+			Console.WriteLine("error: " + e.Message);
 		}
 
 		class ConsoleError : Exception
@@ -117,7 +99,7 @@ namespace LudoStart
 			string name = words[1];
 			List<string> args = words.GetRange(2, words.Count - 2);
 			bool found = false;
-			foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static))
+			foreach (MethodInfo m in target.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance))
 			{
 				if (m.Name != name) continue;
 				ParameterInfo[] ps = m.GetParameters();
@@ -133,9 +115,7 @@ namespace LudoStart
 				{
 					continue; // another overload may take these args
 				}
-				object result = m.Invoke(m.IsStatic ? null : target, values);
-				if (m.ReturnType != typeof(void) && !(result is IEnumerator))
-					Console.WriteLine("= " + Format(result));
+				m.Invoke(target, values);
 				return;
 			}
 			throw new ConsoleError(found
@@ -148,7 +128,13 @@ namespace LudoStart
 			Need(words, 3, "set <Component> <member.path> <value>");
 			object target = FindComponent(words[0]);
 			List<string> steps = ParsePath(words[1]);
-			SetAt(target, steps, 0, string.Join(" ", words.GetRange(2, words.Count - 2)));
+			for (int i = 0; i < steps.Count - 1; i++)
+			{
+				target = Read(target, steps[i]);
+				if (target == null) throw new ConsoleError(steps[i] + " is null");
+			}
+			string last = steps[steps.Count - 1];
+			Write(target, last, Convert(string.Join(" ", words.GetRange(2, words.Count - 2)), SlotType(target, last)));
 		}
 
 		// "Team[0].cheatToggle.value" -> Team, [0], cheatToggle, value
@@ -170,22 +156,6 @@ namespace LudoStart
 			}
 			if (steps.Count == 0) throw new ConsoleError("bad path: " + path);
 			return steps;
-		}
-
-		// Sets steps[i..] below obj; returns obj, so a struct on the way is written back to its holder.
-		static object SetAt(object obj, List<string> steps, int i, string raw)
-		{
-			if (obj == null) throw new ConsoleError(steps[i - 1] + " is null");
-			string step = steps[i];
-			if (i == steps.Count - 1)
-				Write(obj, step, Convert(raw, SlotType(obj, step)));
-			else
-			{
-				object child = SetAt(Read(obj, step), steps, i + 1, raw);
-				if (child != null && child.GetType().IsValueType)
-					Write(obj, step, child);
-			}
-			return obj;
 		}
 
 		static MemberInfo Member(object obj, string name)
@@ -243,7 +213,6 @@ namespace LudoStart
 			{
 				if (type == typeof(string) || type == typeof(object)) return raw;
 				if (type.IsEnum) return Enum.Parse(type, raw, true);
-				if (type == typeof(bool)) return raw == "1" || (raw != "0" && bool.Parse(raw));
 				return System.Convert.ChangeType(raw, type, CultureInfo.InvariantCulture);
 			}
 			catch (Exception)
@@ -252,11 +221,9 @@ namespace LudoStart
 			}
 		}
 
-		static string Format(object value)
+		static string Format(float f)
 		{
-			if (value == null) return "null";
-			if (value is float f) return f.ToString("0.###", CultureInfo.InvariantCulture);
-			return System.Convert.ToString(value, CultureInfo.InvariantCulture);
+			return f.ToString("0.###", CultureInfo.InvariantCulture);
 		}
 
 		// ---- tap / show

@@ -14,14 +14,7 @@ namespace LudoStart
 				DemoScene.Build();
 			else
 				SceneBuilder.BuildScene0();
-			try
-			{
-				PlayerLoop.Frame(); // Awake/Start
-			}
-			catch (Exception e)
-			{
-				GameConsole.PrintError(e);
-			}
+			PlayerLoop.Frame(); // Awake/Start
 
 			string line;
 			while ((line = Console.ReadLine()) != null)
@@ -30,8 +23,6 @@ namespace LudoStart
 				if (line.Trim() == "quit")
 					break;
 			}
-			Console.Out.Flush();
-			Environment.Exit(0); // also when a stand-in left a network thread running
 			return 0;
 		}
 	}

@@ -64,28 +64,12 @@ namespace LudoStart
 
 			// Player count (GameManager.Versus, then VersusSelected)
 			screens.versus_Screen = Hidden(ui, "Versus");
-			t = screens.versus_Screen.transform;
-			Label(t, "Vs2", "2 PLAYERS", 0f, 80f);
-			Label(t, "Vs3", "3 PLAYERS", 0f, 0f);
-			Label(t, "Vs4", "4 PLAYERS", 0f, -80f);
 
 			// Colour (GameManager.PlayerTeam, then LaunchSingleplayerGame)
 			screens.teamColorScreen = Hidden(ui, "TeamColor");
-			t = screens.teamColorScreen.transform;
-			string[] teams = { "Blue", "Red", "Green", "Yellow" };
-			for (int i = 0; i < 4; i++)
-			{
-				Label(t, teams[i], teams[i].ToUpper(), 0f, 120f - i * 80f);
-			}
 
-			// Room tier (GameManager.selectedOnlineRoom, then RoomSelected): the entry fees
+			// Room tier (GameManager.selectedOnlineRoom, then RoomSelected)
 			screens.roomSelectScreen = Hidden(ui, "RoomSelect");
-			t = screens.roomSelectScreen.transform;
-			string[] fees = { "100", "500", "1,000", "5,000" };
-			for (int i = 0; i < 4; i++)
-			{
-				Label(t, "Room" + i, "ENTRY " + fees[i], 0f, 120f - i * 80f);
-			}
 
 			// Private room: create or join
 			screens.privateRoomScreen = Hidden(ui, "PrivateRoom");
