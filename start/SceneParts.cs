@@ -6,7 +6,7 @@ namespace LudoStart
 	/// <summary>
 	/// What the scenes are made of: GameObjects placed as in the editor, blank placeholder art,
 	/// and the tile and piece prefabs. Prefabs are assets, built once and kept across LoadLevel,
-	/// as Unity keeps its prefabs; a PlayerLoop.Clear destroys them and they are built again.
+	/// as Unity keeps its prefabs.
 	/// </summary>
 	internal static class SceneParts
 	{

@@ -14,17 +14,20 @@ namespace Ludo.Tests
         [Fact]
         public void PieceHopsAcrossTheTwentyFiveTilesForever()
         {
-            PlayerLoop.Clear();
+            Game.Unload();
             DemoScene.Build();
-            AnimationTween demo = Object.FindObjectOfType<AnimationTween>();
+            AnimationTween demo = Game.Get<AnimationTween>();
             var visited = new List<int>();
-            PlayerLoop.RunUntil(() =>
+            for (int frame = 0; frame <= 225; frame++) // 7.5 s
             {
                 for (int i = 0; demo.pieceTrans != null && i < 25; i++)
-                    if (Vector3.Distance(demo.pieceTrans.position, demo.tileManagers[i].transform.position) < 0.01f && (visited.Count == 0 || visited[^1] != i))
+                {
+                    Vector3 d = demo.pieceTrans.position - demo.tileManagers[i].transform.position;
+                    if (d.x * d.x + d.y * d.y + d.z * d.z < 0.0001f && (visited.Count == 0 || visited[^1] != i))
                         visited.Add(i);
-                return false;
-            }, 7.5f);
+                }
+                PlayerLoop.Frame();
+            }
             for (int i = 0; i < 25; i++)
                 Assert.Equal(new Vector3(40f * (i % 5), -40f * (i / 5), 0f), demo.tileManagers[i].transform.localPosition);
             Assert.Equal(Enumerable.Range(0, 25), visited.Take(25));

@@ -73,7 +73,7 @@ namespace Ludo.Tests
             Assert.Contains("Status \"HIDE\"", Game.Do("show NativeAd"));
             Game.Do("tap ShowAd");
             string exit = Game.Do("call GameManager ExitGame");
-            Assert.False(AdHelper.instance.nativeAdShown);
+            Assert.Contains("Ad: native ad hidden", exit);
             Assert.Contains("currentActivity.moveTaskToBack(true)", exit);
         }
 
@@ -130,7 +130,7 @@ namespace Ludo.Tests
             {
                 Game.Wait(PlayerLoop.DeltaTime);
                 Color c = ring.color;
-                float change = Mathf.Abs(c.r - before.r) + Mathf.Abs(c.g - before.g) + Mathf.Abs(c.b - before.b);
+                float change = Math.Abs(c.r - before.r) + Math.Abs(c.g - before.g) + Math.Abs(c.b - before.b);
                 if (change > 0f && change < 0.0101f)
                     steps++;
                 before = c;

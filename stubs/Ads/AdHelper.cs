@@ -6,9 +6,6 @@ public class AdHelper : MonoBehaviour
 {
     public static AdHelper instance;
 
-    /// <summary>Whether the native ad is showing.</summary>
-    public bool nativeAdShown;
-
     void Awake()
     {
         instance = this;
@@ -16,13 +13,11 @@ public class AdHelper : MonoBehaviour
 
     public void ShowNativeAd()
     {
-        nativeAdShown = true;
         Debug.Log("Ad: native ad shown");
     }
 
     public void HideNativeAd()
     {
-        nativeAdShown = false;
         Debug.Log("Ad: native ad hidden");
     }
 }

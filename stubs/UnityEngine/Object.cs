@@ -77,12 +77,6 @@ namespace UnityEngine
                 go.transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] found = FindObjectsOfType<T>();
-            return found.Length > 0 ? found[0] : null;
-        }
-
         // Objects in the scene that are active in hierarchy, roots in scene order, each depth first.
         public static T[] FindObjectsOfType<T>() where T : Object
         {

@@ -60,7 +60,9 @@ namespace UnityEngine
             RunCoroutines();
             EndOfFrame();
 
-            if (Environment.GetEnvironmentVariable("LUDO_REALTIME") == "1")
+            if (Environment.GetEnvironmentVariable("LUDO_REALTIME") != "1")
+                wallClock = null;   // paced again from when the setting is on
+            else
             {
                 if (wallClock == null)
                 {
@@ -81,20 +83,6 @@ namespace UnityEngine
                 Frame();
         }
 
-        // Frames until the condition holds (checked before each frame); false when maxSeconds pass first.
-        public static bool RunUntil(Func<bool> condition, float maxSeconds)
-        {
-            double end = time + maxSeconds;
-            while (true)
-            {
-                if (condition())
-                    return true;
-                if (time + Epsilon >= end)
-                    return false;
-                Frame();
-            }
-        }
-
         // The start's prefabs: not part of the scene (no Awake/Start/Update, not found by Find*).
         public static void MarkAsset(GameObject go)
         {
@@ -109,22 +97,6 @@ namespace UnityEngine
                 List<GameObject> live = roots.Where(g => !g.destroyed && !g.isAsset).ToList();
                 return live.Where(g => !g.dontDestroyOnLoad).Concat(live.Where(g => g.dontDestroyOnLoad)).ToList();
             }
-        }
-
-        // Destroys everything now (assets too) and resets time.
-        public static void Clear()
-        {
-            foreach (GameObject go in roots.ToArray())
-                DestroyGameObject(go);
-            roots.Clear();
-            behaviours.Clear();
-            coroutines.Clear();
-            pendingDestroy.Clear();
-            pendingLevel = -1;
-            time = 0;
-            frameCount = 0;
-            wallClock = null;
-            PlayerPrefs.Forget();
         }
 
         // ---- behaviours ----

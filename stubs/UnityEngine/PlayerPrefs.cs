@@ -68,11 +68,5 @@ namespace UnityEngine
                 Debug.Log("PlayerPrefs: can't read " + path + ": " + e.Message);
             }
         }
-
-        // PlayerLoop.Clear: read the file again on next use.
-        internal static void Forget()
-        {
-            s_Values = null;
-        }
     }
 }

@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using LudoStart;
 using UnityEngine;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Ludo.Tests.Game.DeletesThePrefsFile]
 
 namespace Ludo.Tests
 {
@@ -16,10 +19,23 @@ namespace Ludo.Tests
     public static class Game
     {
         static readonly StringWriter output = new StringWriter();
+        static string prefs;
 
         static Game()
         {
             Console.SetOut(output);
+        }
+
+        /// <summary>After each test the PlayerPrefs file of its last device goes (a new device deletes the one before).</summary>
+        public sealed class DeletesThePrefsFileAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+        {
+            public override void After(MethodInfo methodUnderTest) => DeletePrefs();
+        }
+
+        static void DeletePrefs()
+        {
+            if (prefs != null)
+                File.Delete(prefs);
         }
 
         /// <summary>What the device printed since it was started.</summary>
@@ -28,18 +44,37 @@ namespace Ludo.Tests
         /// <summary>A new device: its own PlayerPrefs file, network on, no Facebook account.</summary>
         public static void Boot()
         {
-            Environment.SetEnvironmentVariable("LUDO_PREFS", Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid() + ".json"));
+            Unload();
+            DeletePrefs();
+            prefs = Path.Combine(Path.GetTempPath(), "ludo-test-" + Guid.NewGuid() + ".json");
+            Environment.SetEnvironmentVariable("LUDO_PREFS", prefs);
             Environment.SetEnvironmentVariable("LUDO_OFFLINE", null);
             Environment.SetEnvironmentVariable("LUDO_FB_ACCOUNT", null);
             Environment.SetEnvironmentVariable("LUDO_REALTIME", null);
             gartaren.eleven.ludo.GameRules.diceValue = 0;
-            Restart();
+            Load();
         }
 
         /// <summary>The same device started again: the scene is rebuilt, PlayerPrefs are read back.</summary>
         public static void Restart()
         {
-            PlayerLoop.Clear();
+            Unload();
+            Load();
+        }
+
+        /// <summary>Everything in the scene stopped and destroyed, as when the app ends.</summary>
+        public static void Unload()
+        {
+            foreach (GameObject root in PlayerLoop.SceneRoots)
+            {
+                root.SetActive(false);
+                UnityEngine.Object.Destroy(root);
+            }
+            PlayerLoop.Frame();
+        }
+
+        static void Load()
+        {
             output.GetStringBuilder().Clear();
             SceneBuilder.BuildScene0();
             PlayerLoop.Frame();
@@ -54,13 +89,18 @@ namespace Ludo.Tests
             return output.ToString().Substring(start);
         }
 
-        public static T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
+        public static T Get<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
 
         public static void Wait(float seconds) => PlayerLoop.Run(seconds);
 
+        /// <summary>Frames until the condition holds (checked before each frame).</summary>
         public static void WaitUntil(Func<bool> condition, float maxSeconds = 60)
         {
-            Assert.True(PlayerLoop.RunUntil(condition, maxSeconds), "timed out after " + maxSeconds + " simulated seconds");
+            for (float waited = 0f; !condition(); waited += PlayerLoop.DeltaTime)
+            {
+                Assert.True(waited < maxSeconds, "timed out after " + maxSeconds + " simulated seconds");
+                PlayerLoop.Frame();
+            }
         }
     }
 }
