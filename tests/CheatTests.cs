@@ -14,7 +14,7 @@ namespace Ludo.Tests
             Game.Boot();
             Play.Vs2AsBlue();
             Game.Do("tap Cheats");
-            Assert.Contains("BlueCheat", Game.Do("show CheatPanel"));
+            Assert.True(Play.Gm.cheatUI.activeSelf);
 
             Play.Roll(0, 6);
             BoardManager board = Play.Board;

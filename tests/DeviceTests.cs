@@ -84,10 +84,11 @@ namespace Ludo.Tests
         {
             Game.Boot();
             LogIn();
+            GameObject update = Game.Get<ScreenManager>().updateScreen;
             Game.Do("call GameManager UpdateApp 1.1");
-            Assert.False(Game.Get<ScreenManager>().updateScreen.activeSelf);
+            Assert.False(update.activeSelf);
             Game.Do("call GameManager UpdateApp 1.2");
-            Assert.Contains("A NEW VERSION IS AVAILABLE", Game.Do("show Update"));
+            Assert.True(update.activeSelf);
             Assert.Contains("Application.OpenURL: " + Game.Get<DatabaseManager>().adAppURL, Game.Do("tap MoreGames"));
         }
 
@@ -107,7 +108,7 @@ namespace Ludo.Tests
             {
                 Assert.False(screens.noInternetScreen.activeSelf);
                 Game.Do("tap " + button);
-                Assert.Contains("NO INTERNET CONNECTION", Game.Do("show NoInternet"));
+                Assert.True(screens.noInternetScreen.activeSelf);
                 Assert.Equal(ScreenManager.Screen.MainMenu, screens.CurrentScreen);
                 screens.noInternetScreen.SetActive(false);
             }

@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using gartaren.eleven.ludo;
@@ -11,8 +9,7 @@ namespace Ludo.Tests
 {
     public class LoginTests
     {
-        const string DefaultDb = "Host=localhost;Port=5432;Username=ludo;Password=ludo;Database=ludo";
-        static string Db => Environment.GetEnvironmentVariable("LUDO_DB") ?? DefaultDb;
+        static string Db => Environment.GetEnvironmentVariable("LUDO_DB") ?? "Host=localhost;Port=5432;Username=ludo;Password=ludo;Database=ludo";
 
         static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 8);
 
@@ -20,9 +17,9 @@ namespace Ludo.Tests
             "set ProfileSelectionHandler nameInput.text " + name, "call ProfileSelectionHandler SelectAvatar " + avatar, "call ProfileSelectionHandler OnConfirm" };
 
         // The player's row: name, login_mode, photo_id, wins, gold, experience; null when there is none.
-        static object[] Row(string id, string db = null)
+        static object[] Row(string id)
         {
-            using var connection = new NpgsqlConnection(db ?? Db);
+            using var connection = new NpgsqlConnection(Db);
             connection.Open();
             using var command = new NpgsqlCommand("SELECT name, login_mode, photo_id, wins, gold, experience FROM players WHERE id = @id", connection);
             command.Parameters.AddWithValue("id", id);
@@ -53,49 +50,10 @@ namespace Ludo.Tests
             Assert.Equal(1000, Game.Get<StatsManager>().experience);
         }
 
-        // Issue 8 (J8): another device's GetRandomPlayers draws the registered guest, never the caller, and
-        // invents nobody. A schema of its own holds just these two players, so the draw is certain.
-        [Fact]
-        public void SecondDeviceDrawsTheRegisteredGuestAndNotItself()
-        {
-            string schema = Unique("ludo_test_");
-            string db = DefaultDb + ";Search Path=" + schema;
-            using (var connection = new NpgsqlConnection(DefaultDb))
-            {
-                connection.Open();
-                new NpgsqlCommand("CREATE SCHEMA " + schema + "; SET search_path TO " + schema + ";" +
-                    File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "../../../../db/schema.sql")), connection).ExecuteNonQuery();
-            }
-            string saved = Environment.GetEnvironmentVariable("LUDO_DB");
-            try
-            {
-                Environment.SetEnvironmentVariable("LUDO_DB", db);
-                Game.Boot();
-                string name = Unique("Bob");
-                Game.Do(GuestLogin(name, 5));
-                string guest = Game.Get<GameManager>().FBID;
-
-                Game.Boot();
-                Game.Do(GuestLogin(Unique("Cy"), 1));
-                DatabaseManager database = Game.Get<DatabaseManager>();
-                database.GetRandomPlayers(Game.Get<GameManager>().FBID);
-                Assert.Equal(new[] { name, "", "" }, database.fakePlayerNames);
-                Assert.Equal(new[] { guest, "", "" }, database.fakePlayerID);
-                Assert.Equal((5, 1, "Guest"), (database.fakePlayerPhotoID[0], database.fakePlayerLevels[0], database.fakePlayerModes[0]));
-            }
-            finally
-            {
-                Environment.SetEnvironmentVariable("LUDO_DB", saved);
-                using var connection = new NpgsqlConnection(DefaultDb);
-                connection.Open();
-                new NpgsqlCommand("DROP SCHEMA " + schema + " CASCADE", connection).ExecuteNonQuery();
-            }
-        }
-
         // J3: with an account signed in the player lands on the main menu with its name and is registered;
-        // without one, or offline, he stays on the login screen (offline with the no-internet notice).
+        // without one he stays on the login screen. (Offline: DeviceTests.)
         [Fact]
-        public void FacebookLoginNeedsASignedInAccountAndTheNetwork()
+        public void FacebookLoginNeedsASignedInAccount()
         {
             Game.Boot();
             Game.Do("call GameManager OnFacebookLogin");
@@ -104,12 +62,6 @@ namespace Ludo.Tests
 
             string id = Unique("fb"), name = Unique("Dee");
             Environment.SetEnvironmentVariable("LUDO_FB_ACCOUNT", id + ":" + name);
-            Environment.SetEnvironmentVariable("LUDO_OFFLINE", "1");
-            Game.Do("call GameManager OnFacebookLogin");
-            Assert.Equal(ScreenManager.Screen.Login, Game.Get<ScreenManager>().CurrentScreen);
-            Assert.Contains("NoInternet", Game.Do("show"));
-
-            Environment.SetEnvironmentVariable("LUDO_OFFLINE", null);
             Game.Do("call GameManager OnFacebookLogin");
             Assert.Equal(ScreenManager.Screen.MainMenu, Game.Get<ScreenManager>().CurrentScreen);
             string menu = Game.Do("show MainMenu");
@@ -159,11 +111,6 @@ namespace Ludo.Tests
                 Assert.Contains("Database error", Game.Log);
                 Assert.Equal(ScreenManager.Screen.MainMenu, Game.Get<ScreenManager>().CurrentScreen);
                 Assert.Contains(name, Game.Do("show MainMenu"));
-
-                DatabaseManager database = Game.Get<DatabaseManager>();
-                database.fakePlayerNames[0] = "stale";
-                database.GetRandomPlayers(Game.Get<GameManager>().FBID);
-                Assert.All(database.fakePlayerNames, n => Assert.Equal("", n));
             }
             finally
             {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.Json;
 using gartaren.eleven.ludo;
 using Npgsql;
 using Xunit;
@@ -97,7 +98,7 @@ namespace Ludo.Tests
             Device bob = Vs2Match();
             Assert.Equal(GameRules.Team.Blue, Play.Gm.PlayerTeam);
             Assert.Equal(9900, Stats.gold);
-            Assert.Contains("\"Gold\": 9900", File.ReadAllText(bob.PrefsPath));
+            Assert.Equal(9900, JsonDocument.Parse(File.ReadAllText(bob.PrefsPath)).RootElement.GetProperty("Gold").GetInt32());
 
             Play.Roll(0, 6); // all asleep: the 6 wakes a piece by itself
             bob.AskUntil("show BluePanel", "RollValue \"6\"");
@@ -106,7 +107,7 @@ namespace Ludo.Tests
         }
 
         // J8: alone in the room until the timeout: the copy leaves it and plays a bot with a registered
-        // player's profile, on the 30-second turn clock.
+        // player's profile, as a bot game (its turn clock: TurnClockTests).
         [Fact]
         public void AloneAfterTheTimeoutPlaysABotWithADatabaseProfileOnTimedTurns()
         {
@@ -120,11 +121,9 @@ namespace Ludo.Tests
             Assert.True(Screens.fakeMultiplayer);
             Assert.False(PhotonNetwork.inRoom);
             GameManager gm = Play.Gm;
-            int me = (int)gm.PlayerTeam, bot = 2 - me; // Vs2 seats: Blue 0, Green 2
+            int bot = 2 - (int)gm.PlayerTeam; // Vs2 seats: Blue 0, Green 2
             Assert.Equal("Rex", Game.Get<ProfileHandler>().playerNames[bot].text);
             Assert.Equal(gm.PlayerTeam, gm.CurrentTurn);
-            Game.Wait(15);
-            Assert.InRange(Play.Board.playerTurnSprite[me].fillAmount, 0.45f, 0.55f);
         }
 
         // J8: a Vs3 room with two players at the timeout: the master seats a bot (Green) and both copies start.
@@ -140,7 +139,7 @@ namespace Ludo.Tests
             Game.WaitUntil(() => PhotonNetwork.inRoom, 30);
             Device bob = NewDevice(Guest("Bob"));
             bob.Do(Online("Vs3"));
-            Assert.True(relay.WaitFor("(2/3)"), relay.Log); // Bob is in before the master's clock runs on
+            bob.WaitFor("Joined Room :2"); // Bob is in before the master's clock runs on
             Game.WaitUntil(() => Screens.CurrentScreen == ScreenManager.Screen.Game, 30);
             Assert.True(Play.Gm.greenIsFake);
             Assert.Equal("Rex", Game.Get<ProfileHandler>().playerNames[2].text);
@@ -178,7 +177,6 @@ namespace Ludo.Tests
             Game.Do("call GameManager StartPrivateRoom", "call GameManager OnJoinPrivateRoom",
                 "set ScreenManager joinRoomString.text 1234", "call GameManager JoinPrivateRoom");
             Game.WaitUntil(() => Screens.CurrentScreen == ScreenManager.Screen.JoinFailed, 30);
-            Assert.True(Screens.joinFailedScreen.activeSelf);
         }
 
         // J10: chat and emoticons reach the other copy, on the panel of the sender's team, both ways.

@@ -5,7 +5,8 @@ namespace Ludo.Tests
 {
     public class SingleplayerTests
     {
-        // J5: a whole Vs2 game against the AI, the player tapping the dice and his pieces.
+        // J5: a whole Vs2 game against the AI, the player tapping the dice and his pieces; the end screen
+        // shows his rank and the coins it earned (600 for a win, 50 for a loss).
         [Fact]
         public void Vs2GameIsPlayedToItsEndScreenWithRankAndCoins()
         {
@@ -22,7 +23,9 @@ namespace Ludo.Tests
                 return screens.CurrentScreen == ScreenManager.Screen.End;
             }, 5000);
             string end = Game.Do("show End");
-            Assert.Contains("Rank", end);
+            bool won = Game.Get<StatsManager>().wins == 1;
+            Assert.Contains(won ? "Rank \"1st\"" : "Rank \"2nd\"", end);
+            Assert.Contains(won ? "Coins \"600\"" : "Coins \"50\"", end);
         }
     }
 }

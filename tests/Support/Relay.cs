@@ -14,7 +14,6 @@ namespace Ludo.Tests
 
         public int Port { get; }
         public string Address => "localhost:" + Port;
-        public string Log { get { lock (log) return log.ToString(); } }
 
         public Relay()
         {
@@ -55,20 +54,6 @@ namespace Ludo.Tests
             }
             string line0 = first.Substring(0, first.IndexOf('\n')).TrimEnd();
             Port = int.Parse(line0.Substring(line0.LastIndexOf(':') + 1));
-        }
-
-        /// <summary>Until the relay has printed a line containing the text.</summary>
-        public bool WaitFor(string text, double seconds = 30)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(seconds);
-            lock (log)
-                while (!log.ToString().Contains(text))
-                {
-                    if (DateTime.UtcNow >= end)
-                        return false;
-                    Monitor.Wait(log, 200);
-                }
-            return true;
         }
 
         public void Dispose()
