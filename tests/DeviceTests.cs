@@ -77,7 +77,7 @@ namespace Ludo.Tests
             Assert.Contains("Status \"HIDE\"", Game.Do("show NativeAd"));
             Game.Do("tap ShowAd", "tap Exit");
             string exit = Game.Do("tap ExitYes");
-            Assert.False(AdHelper.instance.nativeAdShown);
+            Assert.Contains("Ad: native ad hidden", exit);
             Assert.Contains("currentActivity.moveTaskToBack(true)", exit);
         }
 
@@ -88,10 +88,11 @@ namespace Ludo.Tests
         {
             Game.Boot();
             LogIn();
+            GameObject update = Game.Get<ScreenManager>().updateScreen;
             Game.Do("call GameManager UpdateApp 1.1");
-            Assert.False(Game.Get<ScreenManager>().updateScreen.activeSelf);
+            Assert.False(update.activeSelf);
             Game.Do("call GameManager UpdateApp 1.2");
-            Assert.Contains("A NEW VERSION IS AVAILABLE", Game.Do("show Update"));
+            Assert.True(update.activeSelf);
             Assert.Contains("Application.OpenURL: " + Game.Get<DatabaseManager>().adAppURL, Game.Do("tap MoreGames"));
         }
 
@@ -111,7 +112,7 @@ namespace Ludo.Tests
             {
                 Assert.False(screens.noInternetScreen.activeSelf);
                 Game.Do("tap " + button);
-                Assert.Contains("NO INTERNET CONNECTION", Game.Do("show NoInternet"));
+                Assert.True(screens.noInternetScreen.activeSelf);
                 Assert.Equal(ScreenManager.Screen.MainMenu, screens.CurrentScreen);
                 screens.noInternetScreen.SetActive(false);
             }
@@ -134,7 +135,7 @@ namespace Ludo.Tests
             {
                 Game.Wait(PlayerLoop.DeltaTime);
                 Color c = ring.color;
-                float change = Mathf.Abs(c.r - before.r) + Mathf.Abs(c.g - before.g) + Mathf.Abs(c.b - before.b);
+                float change = Math.Abs(c.r - before.r) + Math.Abs(c.g - before.g) + Math.Abs(c.b - before.b);
                 if (change > 0f && change < 0.0101f)
                     steps++;
                 before = c;

@@ -63,9 +63,9 @@ namespace UnityEngine
             PlayerLoop.pendingDestroy.Add(obj);
         }
 
-        public static T Instantiate<T>(T original) where T : Object
+        public static GameObject Instantiate(GameObject original)
         {
-            return (T)Cloner.Clone(original);
+            return Cloner.Clone(original);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -75,12 +75,6 @@ namespace UnityEngine
                 go = c.gameObject;
             if (go is not null)
                 go.transform.root.gameObject.dontDestroyOnLoad = true;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object
-        {
-            T[] found = FindObjectsOfType<T>();
-            return found.Length > 0 ? found[0] : null;
         }
 
         // Objects in the scene that are active in hierarchy, roots in scene order, each depth first.
