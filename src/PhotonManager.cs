@@ -74,7 +74,12 @@ public class PhotonManager : Photon.MonoBehaviour
 
 	void OnJoinedRoom()
 	{
-		switch (PhotonNetwork.room.PlayerCount)
+		// The lowest tag that no one in the room holds: a player who left before the room filled
+		// frees his.
+		int number = 1;
+		while (System.Array.Exists(PhotonNetwork.otherPlayers, p => p.NickName == "Player" + number))
+			number++;
+		switch (number)
 		{
 		case 1:
 			_gameManager.OnlineTag = GameRules.OnlinePlayerTag.Player1;

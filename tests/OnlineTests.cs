@@ -175,6 +175,26 @@ namespace Ludo.Tests
             bob.AskUntil("show GreenPanel", "Name \"Rex\"");
         }
 
+        // J8: the first player leaves a Vs3 room before it fills; the next one to join takes his free
+        // Player1 tag, not the Player2 the one still there holds.
+        [Fact]
+        public void AJoinerTakesTheTagALeaverFreed()
+        {
+            Boot();
+            Game.Do(Guest("Ann"));
+            Device bob = NewDevice(Guest("Bob"));
+            bob.Do(Online("Vs3"));
+            bob.WaitFor("Joined Room :1");
+            Device cid = NewDevice(Guest("Cid"));
+            cid.Do(Online("Vs3"));
+            cid.WaitFor("Joined Room :2");
+            bob.Dispose();
+            cid.WaitFor("Player disconnect called");
+            Game.Do(Online("Vs3"));
+            Game.WaitUntil(() => PhotonNetwork.inRoom, 30);
+            Assert.Equal(GameRules.OnlinePlayerTag.Player1, Play.Gm.OnlineTag);
+        }
+
         // J9: a private room's 4-digit code, shared and typed by a friend, starts the match on both, free.
         [Fact]
         public void FriendJoinsAPrivateRoomByItsCodeAndBothStartFree()

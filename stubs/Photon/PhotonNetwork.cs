@@ -44,6 +44,11 @@ public static class PhotonNetwork
 	public static PhotonPlayer player { get { return localPlayer; } }
 	public static Room room { get { return currentRoom; } }
 	public static bool inRoom { get { return currentRoom != null; } }
+	/// <summary>The room's players but this device, in join order; empty when not in a room.</summary>
+	public static PhotonPlayer[] otherPlayers
+	{
+		get { return currentRoom == null ? new PhotonPlayer[0] : currentRoom.players.FindAll(p => !p.IsLocal).ToArray(); }
+	}
 
 	/// <summary>The earliest player still in the room (as the relay names it); false when not in a room.</summary>
 	public static bool isMasterClient

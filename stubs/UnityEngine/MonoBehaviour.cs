@@ -31,6 +31,12 @@ namespace UnityEngine
             if (methodName != null)
                 PlayerLoop.StopCoroutines(this, methodName);
         }
+
+        public void StopCoroutine(Coroutine routine)
+        {
+            if (routine != null)
+                routine.done = true;
+        }
     }
 
     public class YieldInstruction

@@ -191,10 +191,12 @@ namespace gartaren.eleven.ludo {
             // only that tier, and any piece chosen before the exception is still returned.
             try {
                 for (int i = 0; i < aSize; i++) {
-                    // This is a break, not a skip. The first awake piece with an index above 50
-                    // stops the capture scan for every piece after it.
-                    if(smashPossible || pieceManagers[awakePieces[i]].GetIndex() > 50) {
+                    if(smashPossible) {
                         break;
+                    }
+                    // A piece in the home stretch (index above 50) can't capture; the scan goes on.
+                    if(pieceManagers[awakePieces[i]].GetIndex() > 50) {
+                        continue;
                     }
                     PrintLog("Current Tile: " + moves[pieceManagers[awakePieces[i]].GetIndex()] + "; Final Tile: " + moves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue] + "; Has child: " + _board.tiles[moves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue]].tileContentParent.childCount + "; Tile status: " + _board.tiles[moves[pieceManagers[awakePieces[i]].GetIndex() + GameRules.diceValue]].tileProperty, colorBlue);
                     // A capture needs a piece of another team on the landing tile, and that tile
@@ -241,8 +243,11 @@ namespace gartaren.eleven.ludo {
             bool sz = false;
 			try {
                 for (int k = 0; k < aSize; k++) {
-                    if(sz || pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue > 50) {
+                    if(sz) {
                         break;
+                    }
+                    if(pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue > 50) {
+                        continue;
                     }
                     PrintLog("Index: " + moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue] + "; Tile property: " + _board.tiles[moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue]].tileProperty + "; Tile name: " + _board.tiles[moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue]].gameObject.name, colorBlue);
                     if (_board.tiles[moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue]].tileProperty == GameRules.TileStatus.Safe) {

@@ -26,6 +26,7 @@ namespace gartaren.eleven.ludo
         int callCounts = 0;
         bool isAnimating = false;
         public bool isSendingHome = false;
+        Coroutine performMoves;
 
         // animations
         float animationTimer = 0.25f;
@@ -84,7 +85,7 @@ namespace gartaren.eleven.ludo
                 // flight.
                 WaitForCallback = true;
                 // callback called in PerformMoves.
-                StartCoroutine(PerformMoves(pieceObject, pieceTrans, moves, pieceManager));              
+                performMoves = StartCoroutine(PerformMoves(pieceObject, pieceTrans, moves, pieceManager));              
             }
         }
 
@@ -413,7 +414,7 @@ namespace gartaren.eleven.ludo
         public void StopPerformMoves()
         {
             Debug.Log("Called");
-            StopCoroutine("PerformMoves");
+            StopCoroutine(performMoves);
         }
 
         #region TILE EVENTS
@@ -849,14 +850,14 @@ namespace gartaren.eleven.ludo
                             PieceManager other = currentTile.tileContentParent.GetChild(i).GetComponent<PieceManager>();
 
                             if(((_gameManager.PlayerTeam == Team.Blue) || (_gameManager.PlayerTeam == Team.Yellow)) && i == 0
-                            || (((_gameManager.PlayerTeam == Team.Red) || (_gameManager.PlayerTeam == Team.Green)) && i != 0) )
+                            || (((_gameManager.PlayerTeam == Team.Red) || (_gameManager.PlayerTeam == Team.Green)) && i == 2) )
                             {
                                 other.piecePartOne.depth = currentTile.depthOne;
                                 other.piecePartTwo.depth = currentTile.depthTwo;
                                 other.piecePartThree.depth = currentTile.depthThree;
                             }
                             else if(((_gameManager.PlayerTeam == Team.Blue) || (_gameManager.PlayerTeam == Team.Yellow)) && i == 1
-                            || (((_gameManager.PlayerTeam == Team.Red) || (_gameManager.PlayerTeam == Team.Green)) && i != 1) )
+                            || (((_gameManager.PlayerTeam == Team.Red) || (_gameManager.PlayerTeam == Team.Green)) && i == 1) )
                             {
                                 other.piecePartOne.depth = (currentTile.depthOne + 3);
                                 other.piecePartTwo.depth = (currentTile.depthTwo + 3);
