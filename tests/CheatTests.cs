@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // J13, issue 9: the cheat panel's forced rolls and the AI's piece choice.
+    // The cheat panel's forced rolls and the AI's piece choice.
     public class CheatTests
     {
         // The panel opens from its button; a forced 6 wakes a piece, a second lets the player tap a sleeping

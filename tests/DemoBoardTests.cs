@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // J1: the demo board scene, built as `-- demo` builds it.
+    // The demo board scene, built as `-- demo` builds it.
     public class DemoBoardTests
     {
         // AnimationTween lays out 25 tiles five a line; its piece lands on each tile in turn and starts round

@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // J15 sound, J16 stats, J17 exit, J18 native ad, J19 update and cross-app link, J20 no-internet
-    // refusal; the turn indicator's colours (issue 10).
+    // Sound, stats, exit, native ad, update and cross-app link, no-internet refusal; the turn
+    // indicator's colours.
     public class DeviceTests
     {
         static void LogIn()
@@ -14,7 +14,7 @@ namespace Ludo.Tests
             Game.Do("call GameManager OnGuestLogin", "set ProfileSelectionHandler nameInput.text Ann", "call ProfileSelectionHandler OnConfirm");
         }
 
-        // J15: music and effects switched off on the main menu stay off after a restart, and the game's
+        // Music and effects switched off on the main menu stay off after a restart, and the game's
         // music and dice sound then stay silent.
         [Fact]
         public void SoundTogglesAreKeptAndSilenceTheSources()
@@ -35,7 +35,7 @@ namespace Ludo.Tests
             Assert.DoesNotContain("(playing", Game.Do("show SoundManager"));
         }
 
-        // J15: a roll plays the dice sound; a lost game ends on the 2nd rank with the lose sound.
+        // A roll plays the dice sound; a lost game ends on the 2nd rank with the lose sound.
         [Fact]
         public void RollAndLostGamePlayTheirEffects()
         {
@@ -52,7 +52,7 @@ namespace Ludo.Tests
             Assert.Contains("Sfx (playing OnLose)", Game.Do("show SoundManager"));
         }
 
-        // J16: the daily gift adds 1,000 gold that is still there after a restart; the video reward adds more.
+        // The daily gift adds 1,000 gold that is still there after a restart; the video reward adds more.
         [Fact]
         public void DailyGiftSurvivesARestartAndVideoRewardAddsGold()
         {
@@ -65,7 +65,7 @@ namespace Ludo.Tests
             Assert.Contains("Gold \"12,000\"", Game.Do("show MainMenu"));
         }
 
-        // J18 and J17: the native ad buttons show and hide the ad; exiting hides it and moves the task back.
+        // The native ad buttons show and hide the ad; exiting hides it and moves the task back.
         [Fact]
         public void NativeAdButtonsAndExit()
         {
@@ -81,7 +81,7 @@ namespace Ludo.Tests
             Assert.Contains("currentActivity.moveTaskToBack(true)", exit);
         }
 
-        // J19: a different version code shows the update notice, the same one does not; "more games" opens
+        // A different version code shows the update notice, the same one does not; "more games" opens
         // the cross-promoted app's page.
         [Fact]
         public void UpdateNoticeAndCrossAppLink()
@@ -96,7 +96,7 @@ namespace Ludo.Tests
             Assert.Contains("Application.OpenURL: " + Game.Get<DatabaseManager>().adAppURL, Game.Do("tap MoreGames"));
         }
 
-        // J20: without network, Facebook, online and private room each show the no-internet notice and
+        // Without network, Facebook, online and private room each show the no-internet notice and
         // leave the player where he was.
         [Fact]
         public void OfflineRefusesFacebookOnlineAndPrivateRoom()
@@ -118,7 +118,7 @@ namespace Ludo.Tests
             }
         }
 
-        // Issue 10: the current team's turn ring cycles its colour a step a frame, and a bonus turn, which
+        // The current team's turn ring cycles its colour a step a frame, and a bonus turn, which
         // starts the cycle again, does not stack a second cycle on it.
         [Fact]
         public void TurnRingCyclesItsColourWithoutStacking()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // J14: rematch in place, replay, abandon.
+    // Rematch in place, replay, abandon.
     public class GameFlowTests
     {
         // Blue, three pieces home and the last 4 from home, rolls a 4 and finishes: the end screen shows his

@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // J6, issue 9: local pass-and-play from the settings screen.
+    // Local pass-and-play from the settings screen.
     public class LocalMultiplayerTests
     {
         // Vs2 on the second layout seats Red and Yellow under their names, Red starts, Blue and Green get no

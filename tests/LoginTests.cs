@@ -31,7 +31,7 @@ namespace Ludo.Tests
             return row;
         }
 
-        // J2: the guest gets the starting stats, is registered, and the next start shows his name, level and gold.
+        // The guest gets the starting stats, is registered, and the next start shows his name, level and gold.
         [Fact]
         public void GuestLoginIsRegisteredAndShownAgainAfterARestart()
         {
@@ -50,7 +50,7 @@ namespace Ludo.Tests
             Assert.Equal(1000, Game.Get<StatsManager>().experience);
         }
 
-        // J3: with an account signed in the player lands on the main menu with its name and is registered;
+        // With an account signed in the player lands on the main menu with its name and is registered;
         // without one he stays on the login screen. (Offline: DeviceTests.)
         [Fact]
         public void FacebookLoginNeedsASignedInAccount()
@@ -71,7 +71,7 @@ namespace Ludo.Tests
             Environment.SetEnvironmentVariable("LUDO_FB_ACCOUNT", null);
         }
 
-        // J4: a profile edit starts from the current name and avatar, changes them, and keeps the stats
+        // A profile edit starts from the current name and avatar, changes them, and keeps the stats
         // (a gift's gold, the wins) on the screen, in PlayerPrefs and in the database.
         [Fact]
         public void ProfileEditChangesNameAndPictureAndKeepsTheStats()

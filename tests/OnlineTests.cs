@@ -92,7 +92,7 @@ namespace Ludo.Tests
                 }
         }
 
-        // J7: two copies meet in Vs2, both pay room 0's fee, and Blue's forced 6 and move show on Green's copy.
+        // Two copies meet in Vs2, both pay room 0's fee, and Blue's forced 6 and move show on Green's copy.
         [Fact]
         public void TwoCopiesMeetInVs2AndSeeEachOthersRollAndMove()
         {
@@ -107,7 +107,7 @@ namespace Ludo.Tests
             bob.AskUntil("show 12", "Piece");
         }
 
-        // J8: alone in the room until the timeout: the copy leaves it and plays a bot with a registered
+        // Alone in the room until the timeout: the copy leaves it and plays a bot with a registered
         // player's profile, as a bot game (its turn clock: TurnClockTests).
         [Fact]
         public void AloneAfterTheTimeoutPlaysABotWithADatabaseProfileOnTimedTurns()
@@ -127,7 +127,7 @@ namespace Ludo.Tests
             Assert.Equal(gm.PlayerTeam, gm.CurrentTurn);
         }
 
-        // J8, Vs3 alone: the two bots take the two seats in play after the player's (the one before it is
+        // Vs3 alone: the two bots take the two seats in play after the player's (the one before it is
         // empty) and the player keeps his own panel. A Blue seat is drawn again: its bots sat right before.
         [Fact]
         public void AloneInVs3TheBotsTakeTheOtherSeatsInPlay()
@@ -154,7 +154,7 @@ namespace Ludo.Tests
             Assert.Equal(new[] { "Rex", "Sam" }, new[] { names[(me + 1) % 4].text, names[(me + 2) % 4].text }.OrderBy(n => n));
         }
 
-        // J8: a Vs3 room with two players at the timeout: the master seats a bot (Green) and both copies start.
+        // A Vs3 room with two players at the timeout: the master seats a bot (Green) and both copies start.
         [Fact]
         public void PartlyFilledVs3RoomGetsABotSeatAndStartsOnBothCopies()
         {
@@ -175,7 +175,7 @@ namespace Ludo.Tests
             bob.AskUntil("show GreenPanel", "Name \"Rex\"");
         }
 
-        // J8: the first player leaves a Vs3 room before it fills; the next one to join takes his free
+        // The first player leaves a Vs3 room before it fills; the next one to join takes his free
         // Player1 tag, not the Player2 the one still there holds.
         [Fact]
         public void AJoinerTakesTheTagALeaverFreed()
@@ -195,7 +195,7 @@ namespace Ludo.Tests
             Assert.Equal(GameRules.OnlinePlayerTag.Player1, Play.Gm.OnlineTag);
         }
 
-        // J9: a private room's 4-digit code, shared and typed by a friend, starts the match on both, free.
+        // A private room's 4-digit code, shared and typed by a friend, starts the match on both, free.
         [Fact]
         public void FriendJoinsAPrivateRoomByItsCodeAndBothStartFree()
         {
@@ -216,7 +216,7 @@ namespace Ludo.Tests
             Assert.Equal(10000, Stats.gold);
         }
 
-        // J9: a code no room has gives the join-failed screen, whose Back button returns to the main menu.
+        // A code no room has gives the join-failed screen, whose Back button returns to the main menu.
         [Fact]
         public void WrongPrivateRoomCodeShowsJoinFailed()
         {
@@ -229,7 +229,7 @@ namespace Ludo.Tests
             Game.WaitUntil(() => Screens.CurrentScreen == ScreenManager.Screen.MainMenu, 30);
         }
 
-        // J10: chat and emoticons reach the other copy, on the panel of the sender's team, both ways.
+        // Chat and emoticons reach the other copy, on the panel of the sender's team, both ways.
         [Fact]
         public void ChatAndEmoticonsShowOnTheSendersPanelOfTheOtherCopy()
         {
@@ -240,7 +240,7 @@ namespace Ludo.Tests
             Game.WaitUntil(() => Screens.chatLabels[2].text == "hello Ann" && Screens.emoticonSprites[2].sprite2D == Screens.emoticons[4], 30);
         }
 
-        // J12: the opponent's copy goes away: his team gets the quit badge and loses its pieces, and the
+        // The opponent's copy goes away: his team gets the quit badge and loses its pieces, and the
         // last one left wins.
         [Fact]
         public void OpponentWhoLeavesIsMarkedQuitAndTheLastOneLeftWins()
@@ -254,7 +254,7 @@ namespace Ludo.Tests
             Assert.Equal((1, 10200), (Stats.wins, Stats.gold)); // room 0: 100 paid, 300 won
         }
 
-        // J12: the relay goes away mid-game: the game ends as a loss.
+        // The relay goes away mid-game: the game ends as a loss.
         [Fact]
         public void LostRelayEndsTheGameAsALoss()
         {

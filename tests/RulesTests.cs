@@ -3,7 +3,7 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // Issue 6: the paths of MovesHandler on the board BoardManager builds, played through the game's moves.
+    // The paths of MovesHandler on the board BoardManager builds, played through the game's moves.
     public class RulesTests
     {
         // Each team, in turn order, wakes a piece on its coloured start tile with a 6 and walks 5 squares

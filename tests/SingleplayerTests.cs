@@ -5,7 +5,7 @@ namespace Ludo.Tests
 {
     public class SingleplayerTests
     {
-        // J5: a whole Vs2 game against the AI, the player tapping the dice and his pieces; the end screen
+        // A whole Vs2 game against the AI, the player tapping the dice and his pieces; the end screen
         // shows his rank and the coins it earned (600 for a win, 50 for a loss).
         [Fact]
         public void Vs2GameIsPlayedToItsEndScreenWithRankAndCoins()
@@ -28,7 +28,7 @@ namespace Ludo.Tests
             Assert.Contains(won ? "Coins \"600\"" : "Coins \"50\"", end);
         }
 
-        // J5, Vs3 as Yellow (Green's seat empty): the Blue AI brings its last piece home and gets no bonus
+        // Vs3 as Yellow (Green's seat empty): the Blue AI brings its last piece home and gets no bonus
         // roll; the turn passes once, so Red's roll of 1 houses Red's piece in Red's home, and Yellow plays.
         [Fact]
         public void AFinishedTeamPassesItsTurnOnce()

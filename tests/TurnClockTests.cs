@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Ludo.Tests
 {
-    // J11: the 30 s turn clock of a bot game (the matchmaking timeout's singleplayer look-alike).
+    // The 30 s turn clock of a bot game (the matchmaking timeout's singleplayer look-alike).
     public class TurnClockTests
     {
         // The player never rolls: the clock ring empties, each timed-out turn goes to the bot, and the third
