@@ -28,9 +28,8 @@ public class PhotonManager : Photon.MonoBehaviour
 			numberOfPlayers = 4;
 			roomOptions.maxPlayers = 4;
 			byte maxPlayers = 4;
-			ExitGames.Client.Photon.Hashtable reoomProperties = new ExitGames.Client.Photon.Hashtable ();
-			reoomProperties.Add ("playercount", "4");
-			ExitGames.Client.Photon.Hashtable roomProperties = reoomProperties;
+			ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable ();
+			roomProperties.Add ("playercount", "4");
 			string _roomName = "Room " + PhotonNetwork.GetRoomList ().Length;
 			PhotonNetwork.JoinRandomRoom (roomProperties, maxPlayers);
 
@@ -39,9 +38,8 @@ public class PhotonManager : Photon.MonoBehaviour
 			numberOfPlayers = 3;
 			roomOptions.maxPlayers = 3;
 			byte maxPlayers = 3;
-			ExitGames.Client.Photon.Hashtable reoomProperties = new ExitGames.Client.Photon.Hashtable ();
-			reoomProperties.Add ("playercount", "3");
-			ExitGames.Client.Photon.Hashtable roomProperties = reoomProperties;
+			ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable ();
+			roomProperties.Add ("playercount", "3");
 			string _roomName = "Room " + PhotonNetwork.GetRoomList ().Length;
 			PhotonNetwork.JoinRandomRoom (roomProperties, maxPlayers);
 		}
@@ -49,9 +47,8 @@ public class PhotonManager : Photon.MonoBehaviour
 			numberOfPlayers = 2;
 			roomOptions.maxPlayers = 2;
 			byte maxPlayers = 2;
-			ExitGames.Client.Photon.Hashtable reoomProperties = new ExitGames.Client.Photon.Hashtable ();
-			reoomProperties.Add ("playercount", "2");
-			ExitGames.Client.Photon.Hashtable roomProperties = reoomProperties;
+			ExitGames.Client.Photon.Hashtable roomProperties = new ExitGames.Client.Photon.Hashtable ();
+			roomProperties.Add ("playercount", "2");
 			string _roomName = "Room " + PhotonNetwork.GetRoomList ().Length;
 			PhotonNetwork.JoinRandomRoom (roomProperties, maxPlayers);
 		}
@@ -132,7 +129,7 @@ public class PhotonManager : Photon.MonoBehaviour
 	[PunRPC]
 	void AllPlayersFound()
 	{
-		_gameManager._screenManager.AllPlayerFounds();
+		_gameManager._screenManager.AllPlayersFound();
 	}
 	
 	IEnumerator StartMatchDelay()
@@ -302,11 +299,11 @@ public class PhotonManager : Photon.MonoBehaviour
 	}
 
 	[PunRPC]
-	public void OnPostMove(GameRules.OnlinePlayerTag player , GameRules.Team recievedTurn , int diceValue)
+	public void OnPostMove(GameRules.OnlinePlayerTag player , GameRules.Team receivedTurn , int diceValue)
 	{
 		if(!IsLocalPlayer (player))
 		{
-			StartCoroutine(WaitTillTweenIsComplete(recievedTurn , diceValue));
+			StartCoroutine(WaitTillTweenIsComplete(receivedTurn , diceValue));
 		}
 	}
 
@@ -387,7 +384,7 @@ public class PhotonManager : Photon.MonoBehaviour
 		return false;
 	}
 
-	public void OnPhotonPlayerDisconnected(PhotonPlayer pp)
+	public void OnPhotonPlayerDisconnected(PhotonPlayer player)
 	{
 
 		UnityEngine.Debug.Log ("Player disconnect called");
@@ -395,7 +392,7 @@ public class PhotonManager : Photon.MonoBehaviour
 		{
 			if(_gameManager._screenManager.CurrentScreen == ScreenManager.Screen.Game || _gameManager._screenManager.CurrentScreen == ScreenManager.Screen.Pause)
 			{
-				switch(pp.NickName)
+				switch(player.NickName)
 				{
 				case "Player1" :
 					if(_gameManager.blueHouses != 4)
@@ -502,16 +499,16 @@ public class PhotonManager : Photon.MonoBehaviour
 	public void OnMoveCompleteCallback()
 	{
 		if (_gameManager.IsVs4()) {
-			int requriedCount = 3 - _gameManager.numberOfBots;
+			int requiredCount = 3 - _gameManager.numberOfBots;
 			counter++;
-			if (counter == requriedCount) {
+			if (counter == requiredCount) {
 				counter = 0;
 				_gameManager._moves.WaitForCallback = false;
 			}
 		} else if (_gameManager.IsVs3()) {
-			int requriedCount = 1;
+			int requiredCount = 1;
 			counter++;
-			if (counter == requriedCount) {
+			if (counter == requiredCount) {
 				counter = 0;
 				_gameManager._moves.WaitForCallback = false;
 			}

@@ -217,7 +217,7 @@ namespace gartaren.eleven.ludo{
 
 		IEnumerator MatchmakingTimeout(){
 			yield return new WaitForSeconds(matchmakingTimeout);
-			// AllPlayerFounds or a started match has cleared the flag when the room filled in time.
+			// AllPlayersFound or a started match has cleared the flag when the room filled in time.
 			if(findingMatch){
 				fakeMultiplayer = true;
 				_gameManager.TriggerFakeMultiplayer();
@@ -232,7 +232,7 @@ namespace gartaren.eleven.ludo{
 			}
 		}
 
-		public void AllPlayerFounds(){
+		public void AllPlayersFound(){
 			findingMatch = false;
 			Show(findingMatchingScreen, Screen.FindingMatch);
 			ShowHolders();
