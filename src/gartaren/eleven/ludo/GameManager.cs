@@ -57,7 +57,7 @@ namespace gartaren.eleven.ludo
 
         [HideInInspector]
         public GameRules.Team firstWinner = GameRules.Team.None;
-        GameRules.Team secondtWinner=GameRules.Team.None,thirdWinner = GameRules.Team.None;
+        GameRules.Team secondWinner=GameRules.Team.None,thirdWinner = GameRules.Team.None;
 
         [HideInInspector]
         public bool isTweening;
@@ -137,27 +137,27 @@ namespace gartaren.eleven.ludo
         {
            
             // Team-to-slot order used by every board array here: 0 Blue, 1 Red, 2 Green, 3 Yellow.
-            int temp = 0;
+            int teamIndex = 0;
             if (IsBlueTurn())
             {
-                temp = 0;
+                teamIndex = 0;
             }
             else if (IsRedTurn())
             {
-                temp = 1;
+                teamIndex = 1;
             }
             else if (IsGreenTurn())
             {
-                temp = 2;
+                teamIndex = 2;
             }
             else
             {
-                temp = 3;
+                teamIndex = 3;
             }
             onlineTimer-=Time.deltaTime;
             // The fill is the fraction of the 30 seconds left. For example, 15 seconds left gives
             // 0.5 and 3 seconds gives 0.1.
-            _board.playerTurnSprite[temp].fillAmount = onlineTimer / 30;
+            _board.playerTurnSprite[teamIndex].fillAmount = onlineTimer / 30;
 
             if (onlineTimer < 0)
             {
@@ -799,15 +799,15 @@ namespace gartaren.eleven.ludo
 
         int NumberOfAwakePieces()
         {
-            int temp = 0;
+            int awakeCount = 0;
             for (int i = 0; i < 4; i++)
             {
                 if (playerPieces[i].IsAwake())
                 {
-                    temp++;
+                    awakeCount++;
                 }
             }
-            return temp;
+            return awakeCount;
         }
 
         /// <summary>
@@ -1610,7 +1610,7 @@ namespace gartaren.eleven.ludo
                 }
                 else if(winnerCount==1)
                 {
-                    secondtWinner = winningTeam;
+                    secondWinner = winningTeam;
                 }
                 else
                 {
@@ -1657,7 +1657,7 @@ namespace gartaren.eleven.ludo
                 {
                     OnGameComplete();
                 }
-                else if (gameFinished >= gameNotOverStatus || (IsSingleplayer() && (firstWinner == PlayerTeam || secondtWinner == PlayerTeam || thirdWinner == PlayerTeam) && _screenManager.CurrentScreen != ScreenManager.Screen.End))
+                else if (gameFinished >= gameNotOverStatus || (IsSingleplayer() && (firstWinner == PlayerTeam || secondWinner == PlayerTeam || thirdWinner == PlayerTeam) && _screenManager.CurrentScreen != ScreenManager.Screen.End))
                 {
                     OnGameComplete();
                 }
@@ -1683,7 +1683,7 @@ namespace gartaren.eleven.ludo
                         position = 0;
                         earnedCoins = _stats.SingleplayerWin(1);
                     }
-                    else if (secondtWinner == PlayerTeam)
+                    else if (secondWinner == PlayerTeam)
                     {
                         position = 1;
                         earnedCoins = _stats.SingleplayerWin(2);
@@ -1707,7 +1707,7 @@ namespace gartaren.eleven.ludo
                         position = 0;
                         earnedCoins = _stats.SingleplayerWin(1);
                     }
-                    else if (secondtWinner == PlayerTeam)
+                    else if (secondWinner == PlayerTeam)
                     {
                         position = 1;
                         earnedCoins = _stats.SingleplayerWin(2);
@@ -1744,7 +1744,7 @@ namespace gartaren.eleven.ludo
                         position = 0;
                         earnedCoins = _stats.MultiplayerWin(1, selectedOnlineRoom);
                     }
-                    else if (secondtWinner == PlayerTeam)
+                    else if (secondWinner == PlayerTeam)
                     {
                         position = 1;
                         earnedCoins = _stats.MultiplayerWin(2, selectedOnlineRoom);
@@ -1768,7 +1768,7 @@ namespace gartaren.eleven.ludo
                         position = 0;
                         earnedCoins = _stats.MultiplayerWin(1, selectedOnlineRoom);
                     }
-                    else if (secondtWinner == PlayerTeam)
+                    else if (secondWinner == PlayerTeam)
                     {
                         position = 1;
                         earnedCoins = _stats.MultiplayerWin(2, selectedOnlineRoom);
@@ -1799,7 +1799,7 @@ namespace gartaren.eleven.ludo
             {
 
                 // Local games award no coins. They only show the finishing order.
-                _screenManager.LocalMultiplayerEnded(firstWinner, secondtWinner, thirdWinner);
+                _screenManager.LocalMultiplayerEnded(firstWinner, secondWinner, thirdWinner);
             }
         }
 
@@ -1850,7 +1850,7 @@ namespace gartaren.eleven.ludo
             _board.ResetGame();
             winnerCount = 0;
             gameFinished = 0;
-            firstWinner = secondtWinner = thirdWinner = GameRules.Team.None;
+            firstWinner = secondWinner = thirdWinner = GameRules.Team.None;
             blueHouses = 0; redHouses = 0; greenHouses = 0; yellowHouses = 0;
             sixCounter = 0;
             isOther6 = false;
