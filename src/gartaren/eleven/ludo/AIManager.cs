@@ -240,10 +240,10 @@ namespace gartaren.eleven.ludo {
 
 			// Check for safe zone
 			PrintLog("Safe zone AI block", colorRed);
-            bool sz = false;
+            bool safeZonePossible = false;
 			try {
                 for (int k = 0; k < aSize; k++) {
-                    if(sz) {
+                    if(safeZonePossible) {
                         break;
                     }
                     if(pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue > 50) {
@@ -252,7 +252,7 @@ namespace gartaren.eleven.ludo {
                     PrintLog("Index: " + moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue] + "; Tile property: " + _board.tiles[moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue]].tileProperty + "; Tile name: " + _board.tiles[moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue]].gameObject.name, colorBlue);
                     if (_board.tiles[moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue]].tileProperty == GameRules.TileStatus.Safe) {
                         PrintLog("Safe zone: " + moves[pieceManagers[awakePieces[k]].GetIndex() + GameRules.diceValue], colorGreen);
-                        sz = true;
+                        safeZonePossible = true;
                         piece = k;
                     }
                 }
@@ -266,20 +266,20 @@ namespace gartaren.eleven.ludo {
 			// Check for getting close to opponent
 			try {
                 PrintLog("Get close to opponent AI block", colorRed);
-                bool cto = false;
+                bool closeToOpponent = false;
                 for (int l = 0; l < aSize; l++) {
                     // Looks 1 to 3 tiles beyond the landing tile. For example, index 40 with a
                     // dice value of 5 checks indices 46, 47 and 48, and the scan stops once the
                     // index reaches 57.
                     for (int k = 1; k < 4; k++) {
                         PrintLog("Close To Oppn Index: " + (pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k), Color.magenta);
-                        if(cto || pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k >= 57) {
+                        if(closeToOpponent || pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k >= 57) {
                             break;
                         }
                         PrintLog("Initial Index: " + moves[pieceManagers[awakePieces[l]].GetIndex()] + "\nk: " + k + "; Close to opponent - Index: " + moves[pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k] + "; Child count: " + _board.tiles[moves[pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k]].tileContentParent.childCount, colorBlue);
                         if (_board.tiles[moves[pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k]].tileContentParent.childCount > 0 && _board.tiles[moves[pieceManagers[awakePieces[l]].GetIndex() + GameRules.diceValue + k]].tileContentParent.GetChild(0).GetComponent<PieceManager>().Team != pieceManagers[l].Team && !DontPassOppn(pieceManagers[awakePieces[l]], moves)) {
                             PrintLog("Got close to opponent: " + l, colorGreen);
-                            cto = true;
+                            closeToOpponent = true;
                             piece = l;
                         }
                     }
@@ -293,14 +293,14 @@ namespace gartaren.eleven.ludo {
             
 			// Check for furthest piece
 			PrintLog("Further most piece AI block", colorRed);
-			// ff starts at 0 and the comparison is strict, so a piece at index 0 is never picked
-			// in this tier.
-			int ff = 0;
+			// furthestIndex starts at 0 and the comparison is strict, so a piece at index 0 is never
+			// picked in this tier.
+			int furthestIndex = 0;
             try {
                 for (int m = 0; m < aSize; m++) {
                     int index = pieceManagers[awakePieces[m]].GetIndex();
-                    if (index > ff && pieceManagers[awakePieces[m]].GetIndex() + GameRules.diceValue < 57 && !DontPassOppn(pieceManagers[awakePieces[m]], moves)) {
-                        ff = index;
+                    if (index > furthestIndex && pieceManagers[awakePieces[m]].GetIndex() + GameRules.diceValue < 57 && !DontPassOppn(pieceManagers[awakePieces[m]], moves)) {
+                        furthestIndex = index;
                         piece = m;
                     }
                 }
@@ -346,23 +346,23 @@ namespace gartaren.eleven.ludo {
 
 			int finalIndex = oldIndex + GameRules.diceValue;
 
-			bool opponentCanBePassed = false;
+			bool opponentOnPath = false;
 
 			for (int i= oldIndex; i<=finalIndex; i++)
 			{
-				if (!opponentCanBePassed)
+				if (!opponentOnPath)
 				{
 					if (_board.tiles[moves[i]].tileContentParent.childCount > 0 && _board.tiles[moves[i]].tileContentParent.GetChild(0).GetComponent<PieceManager>().Team != team)
 					{
 						Debug.Log("Found opponent");
-						opponentCanBePassed = true;
+						opponentOnPath = true;
 					}
 
 				}
 				
 			}
 
-			return opponentCanBePassed ;
+			return opponentOnPath ;
 			
 		}
 
