@@ -231,7 +231,7 @@ namespace gartaren.eleven.ludo
                             pieceTrans.parent = _board.regionHomes[3];
                             Go.to(pieceObject.transform, animationTimer, new GoTweenConfig().localPosition(yellowHouse, false));
                         }
-                        pieceTrans.localScale = new Vector3(0.5f, 0.5f, 0.5f);
+                        pieceTrans.localScale = scaleHalf;
 
                         _gameManager._screenManager._sound.OnHouse();
                         // This waits for the home tween to finish before re-enabling the home
@@ -377,13 +377,13 @@ namespace gartaren.eleven.ludo
             isAnimating = true;
 
             Transform trans = piece.transform;
-            AbstractTweenProperty property1 = new PositionTweenProperty((currentPos + pos)/2, false);
-            AbstractTweenProperty property2 = new ScaleTweenProperty(scaleMidTrans, false);
+            AbstractTweenProperty positionProperty = new PositionTweenProperty((currentPos + pos)/2, false);
+            AbstractTweenProperty scaleProperty = new ScaleTweenProperty(scaleMidTrans, false);
 
             GoTweenConfig config = new GoTweenConfig();
-            config.addTweenProperty(property1);
+            config.addTweenProperty(positionProperty);
             config.setEaseType(GoEaseType.Linear);
-            config.addTweenProperty(property2);
+            config.addTweenProperty(scaleProperty);
 
             GoTween tween = Go.to(trans, animTimerHalf, config);
             yield return new WaitForSeconds(animTimerHalf);
@@ -392,13 +392,13 @@ namespace gartaren.eleven.ludo
             // the same transform at once.
             tween.destroy();
 
-            property1 = new PositionTweenProperty(pos, false);
-            property2 = new ScaleTweenProperty(scaleOne, false);
+            positionProperty = new PositionTweenProperty(pos, false);
+            scaleProperty = new ScaleTweenProperty(scaleOne, false);
 
             config = new GoTweenConfig();
-            config.addTweenProperty(property1);
+            config.addTweenProperty(positionProperty);
             config.setEaseType(GoEaseType.Linear);
-            config.addTweenProperty(property2);
+            config.addTweenProperty(scaleProperty);
 
             tween = Go.to(trans, animTimerHalf, config);
             yield return new WaitForSeconds(animTimerHalf);
@@ -1032,10 +1032,10 @@ namespace gartaren.eleven.ludo
 
         public bool IsNotHouseablePiece(PieceManager pieceManager)
         {
-            int finalIndex = pieceManager.GetIndex();
+            int currentIndex = pieceManager.GetIndex();
             // This is the exact opposite of AwakePieceHasValidMove: it is true when the roll would
             // carry the piece past index 56.
-            if(finalIndex + GameRules.diceValue >= 57)
+            if(currentIndex + GameRules.diceValue >= 57)
                 return true;
 
             return false;
@@ -1064,15 +1064,14 @@ namespace gartaren.eleven.ludo
                         canWake = true;
                     }
                 }
-                int housableCounter = 0;
+                int stuckCounter = 0;
                  for(int k = 0; k < 4; ++k)
                 {
                     // This counts awake pieces in the home stretch (index above 50) that cannot
-                    // move with this roll. These are pieces that are stuck rather than pieces that
-                    // can be housed.
+                    // move with this roll.
                     if(_gameManager.playerPieces[k].IsAwake() && (_gameManager.playerPieces[k].GetIndex() > 50) && IsNotHouseablePiece(_gameManager.playerPieces[k]))
                     {
-                        ++housableCounter;
+                        ++stuckCounter;
                     }
                 }
 
@@ -1081,30 +1080,30 @@ namespace gartaren.eleven.ludo
                 //Only housing movement
                 bool housingMovement = false;
                 
-                int anyOneValue = 0;
+                int optionCounter = 0;
                 for(int i = 0; i < 4; ++i)
                 {
                     if(_gameManager.playerPieces[i].IsAwake())
                     {
                         if(AwakePieceHasValidMove(_gameManager.playerPieces[i]))
                         {
-                            ++anyOneValue;
+                            ++optionCounter;
                         }
                     }
                     else if(_gameManager.playerPieces[i].IsAsleep())
                     {
                         if(_gameManager.IsA6())
                         {
-                            ++anyOneValue;
+                            ++optionCounter;
                         }
                     }
                 }
 
-                if(housableCounter != 0)
+                if(stuckCounter != 0)
                 {
                     // When exactly one awake piece is free to move, the choice is forced. It stays
                     // forced unless a six could also wake a sleeping piece.
-                    if((activeCounter - housableCounter) == 1)
+                    if((activeCounter - stuckCounter) == 1)
                     {
                         if(sleepCounter == 0 || GameRules.diceValue != 6)
                             oneMovementToHouse = true;
@@ -1114,7 +1113,7 @@ namespace gartaren.eleven.ludo
                     {
                         // With a six, if every awake piece is stuck but some pieces sleep, waking
                         // one is the only option.
-                        if(sleepCounter != 0 && housableCounter == activeCounter)
+                        if(sleepCounter != 0 && stuckCounter == activeCounter)
                         {
                             housingMovement = true;
                         }
@@ -1122,7 +1121,7 @@ namespace gartaren.eleven.ludo
                 }
 
                 bool oneMovement = false;
-                if(anyOneValue == 1)
+                if(optionCounter == 1)
                 {
                     oneMovement = true;
                 }
@@ -1132,7 +1131,7 @@ namespace gartaren.eleven.ludo
                 // one free mover, a forced wake, or exactly one legal option overall.
                 if((activeCounter == 0 && _gameManager.IsA6())
                 || (activeCounter == 1 && (GameRules.diceValue != 6))
-                ||  oneMovementToHouse || oneMovement || (housingMovement && anyOneValue != 0))
+                ||  oneMovementToHouse || oneMovement || (housingMovement && optionCounter != 0))
                 {
                     _AI.OnAIMove(_gameManager.PlayerTeam);
                 }
