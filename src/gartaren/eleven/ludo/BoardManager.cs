@@ -40,10 +40,10 @@ public class BoardManager : MonoBehaviour
     Color colorWhite = Color.white;
     Color colorGrey = Color.grey;
     /// <summary>
-    /// Despite the name, this is the non-Vs2 turn indicator position, not the origin. Its y matches
-    /// the -273.24 used for the Vs2 layout, so only x differs between the two layouts.
+    /// The non-Vs2 turn indicator position. Its y matches the -273.24 used for the Vs2 layout, so
+    /// only x differs between the two layouts.
     /// </summary>
-    Vector3 zeroVect = new Vector3(0.0f, -273.24f, 0.0f);
+    Vector3 turnIndicatorPosition = new Vector3(0.0f, -273.24f, 0.0f);
     public GameObject[] playerTurnIndicators;
     public ColorTweener[] playerTurnTweeners;
     public UI2DSprite[] playerTurnSprite;
@@ -131,15 +131,15 @@ public class BoardManager : MonoBehaviour
             // swap is skipped after a reset because running it again would swap them back.
             if (!isResetGame)
             {
-                // The picture position is saved in vect before being overwritten, so the roll
-                // button can take it. The result is a three-way exchange with no position lost.
-                Vector3 vect = _gameManager._screenManager._profile.playerDPs[1].transform.parent.parent.localPosition;
+                // The picture position is saved before being overwritten, so the roll button can
+                // take it. The result is a three-way exchange with no position lost.
+                Vector3 picturePosition = _gameManager._screenManager._profile.playerDPs[1].transform.parent.parent.localPosition;
                 _gameManager._screenManager._profile.playerDPs[1].transform.parent.parent.localPosition = _gameManager._screenManager._profile.diceObjects[1].transform.parent.localPosition;
-                _gameManager._screenManager._profile.rollButtons[1].transform.parent.localPosition = vect;
+                _gameManager._screenManager._profile.rollButtons[1].transform.parent.localPosition = picturePosition;
 
-                vect = _gameManager._screenManager._profile.playerDPs[2].transform.parent.parent.localPosition;
+                picturePosition = _gameManager._screenManager._profile.playerDPs[2].transform.parent.parent.localPosition;
                 _gameManager._screenManager._profile.playerDPs[2].transform.parent.parent.localPosition = _gameManager._screenManager._profile.diceObjects[2].transform.parent.localPosition;
-                _gameManager._screenManager._profile.rollButtons[2].transform.parent.localPosition = vect;
+                _gameManager._screenManager._profile.rollButtons[2].transform.parent.localPosition = picturePosition;
             }
         }
         else
@@ -898,26 +898,26 @@ public class BoardManager : MonoBehaviour
         DisableRollButtonChanges();
         DimDice();
 
-        PieceManager[] parr = null;
+        PieceManager[] teamPieces = null;
 
         if (_gameManager.IsBlueTurn() && (_gameManager.IsPlayerTurn() || _gameManager.IsLocalMultiplayer()))
         {
-            parr = bluePieces;
+            teamPieces = bluePieces;
             index = 0;
         }
         else if (_gameManager.IsRedTurn() && (_gameManager.IsPlayerTurn() || _gameManager.IsLocalMultiplayer()))
         {
-            parr = redPieces;
+            teamPieces = redPieces;
             index = 1;
         }
         else if (_gameManager.IsGreenTurn() && (_gameManager.IsPlayerTurn() || _gameManager.IsLocalMultiplayer()))
         {
-            parr = greenPieces;
+            teamPieces = greenPieces;
             index = 2;
         }
         else if (_gameManager.IsYellowTurn() && (_gameManager.IsPlayerTurn() || _gameManager.IsLocalMultiplayer()))
         {
-            parr = yellowPieces;
+            teamPieces = yellowPieces;
             index = 3;
         }
 
@@ -937,17 +937,17 @@ public class BoardManager : MonoBehaviour
             }
             else
             {
-                turnIndicator.transform.localPosition = zeroVect;
+                turnIndicator.transform.localPosition = turnIndicatorPosition;
             }
         }
 
         // THIS IS FOR COLLIDERS
         if (!_gameManager.IsOnlineMultiplayer())
         {
-            if (parr != null)
+            if (teamPieces != null)
                 for (int i = 0; i < 4; i++)
-                    if (parr[i] != null)
-                        parr[i].pieceCollider.enabled = true;
+                    if (teamPieces[i] != null)
+                        teamPieces[i].pieceCollider.enabled = true;
         }
 
         // The final else also covers any turn that is not Blue, Red or Green, showing Yellow's

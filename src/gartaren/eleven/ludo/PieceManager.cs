@@ -46,14 +46,14 @@ namespace gartaren.eleven.ludo{
 		/// <param name="pieceTeam">Piece team.</param>
 		/// <param name="pieceColor">Piece color.</param>
 		/// <param name="pieceID">Piece I.</param>
-		/// <param name="refGM">Reference GM.</param>
+		/// <param name="gameManager">Game manager.</param>
 		/// <param name="pieceHandler">Piece handler.</param>
-		public void SetPieceProperties(GameRules.Team pieceTeam , Color pieceColor , int pieceID , GameManager refGM , GameRules.TeamHandler pieceHandler)
+		public void SetPieceProperties(GameRules.Team pieceTeam , Color pieceColor , int pieceID , GameManager gameManager , GameRules.TeamHandler pieceHandler)
 		{
 			Team = pieceTeam;
 			pieceSprite.color = pieceColor;
 			ID = pieceID;
-			_gameManager = refGM;
+			_gameManager = gameManager;
 			pieceIDIndicator.text = string.Empty + ID;
 			if(pieceHandler == GameRules.TeamHandler.Dependent)
 			{
